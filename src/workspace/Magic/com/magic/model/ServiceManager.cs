@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using csecure.com.security;
+using evranex.com.magic.enums;
+using evranex.com.magic.events;
+using evranex.com.magic.vo;
+namespace evranex.com.magic.model
+{
+    public partial class ServiceManager
+    {
+        const int RECONNECTION_FREE_BOOKS_ATTEMPTS = 30;
+        private string _strUndownloadedProducts;
+        private string _strDownloadedProducts;
+        private string[] _arrThumbnailsToDownload;
+        private int _iTotalDownloadedThumbnails;
+        private int _iTotalThumbnailsToDownload;
+        private static ServiceManager _objInstance;
+        private Thread _thrdStartDownload;
+        private SecurityManager _objContentSecurer;
+
+        private UserType _objUserType;
+
+
+        private Dictionary<string, MyResource> myResourcesDict = new Dictionary<string, MyResource>();
+
+        private EventHandler<ProductAddedEventArgs> ProductAdded2;
+        private EventHandler<ProductInfoReceivedEventArgs> ProductInfoReceived;
+        private EventHandler<RestServiceResponseEventArgs> getTokenResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> garletixGetTokenResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> notificationReadStatusHandler;
+        private EventHandler<RestServiceResponseEventArgs> learnerProductsHandler;
+        private EventHandler<RestServiceResponseEventArgs> notificationsHandler;
+        private EventHandler<RestServiceResponseEventArgs> genericResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> productDataSyncHandler;
+        private EventHandler<RestServiceResponseEventArgs> fetchProfileImageResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> masterKeyHandler;
+        private EventHandler<SynchronizeErrorEventArgs> synchronizeErrorHandler;
+        private EventHandler<RestServiceResponseEventArgs> firstCheckResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> companyCheckResponseHandler;
+        private EventHandler synchronizeCompleteHandler;
+        private EventHandler ProfileImageDownloaded;
+        private EventHandler SynchronizeCompleted;
+        private EventHandler savePersistentLogInDataHandler;
+        private EventHandler<LogOutEventArgs> logOutHandler;
+        private EventHandler LogInHidden;
+        private EventHandler<RestServiceResponseEventArgs> assessmentAssignmentCountHandler;
+        private EventHandler<RestServiceResponseEventArgs> forgetPasswordHandler;
+        private EventHandler<RestServiceResponseEventArgs> productResourcesHandler;
+        private EventHandler<RestServiceResponseEventArgs> productResourcesSubmitToTeacherHandler;
+        private EventHandler<RestServiceResponseEventArgs> deleteProductResourceHandler;
+        private EventHandler<RestServiceResponseEventArgs> filterInfoFetchedHandler;
+        private EventHandler<RestServiceResponseEventArgs> reservedResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> externalLinkHandler;
+        private EventHandler<RestServiceResponseEventArgs> BookReadStatusHandler;
+        private EventHandler<RestServiceResponseEventArgs> DetailsHandler;
+        private EventHandler<RestServiceResponseEventArgs> quaternaryResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> quinaryResponseHandler;
+        private EventHandler contentThemeDownloadHandler;
+
+
+        public event EventHandler<ProductAddedEventArgs> ProductAdded
+        {
+            add { ProductAdded2 += value; }
+            remove { ProductAdded2 -= value; }
+        }
+        public event EventHandler<ProductInfoReceivedEventArgs> ProductsInfoReceived
+        {
+            add { ProductInfoReceived += value; }
+            remove { ProductInfoReceived -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> OnGetTokenResponseReceived
+        {
+            add { getTokenResponseHandler += value; }
+            remove { getTokenResponseHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> OnGarletixGetTokenResponseReceived
+        {
+            add { garletixGetTokenResponseHandler += value; }
+            remove { garletixGetTokenResponseHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> NotificationReadStatusUpdatedResponseReceived
+        {
+            add { notificationReadStatusHandler += value; }
+            remove { notificationReadStatusHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> LearnerProductsResponseReceived
+        {
+            add { learnerProductsHandler += value; }
+            remove { learnerProductsHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> NotificationsResponseReceived
+        {
+            add { notificationsHandler += value; }
+            remove { notificationsHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> UpdateProductDataResponseRecieved
+        {
+            add { genericResponseHandler += value; }
+            remove { genericResponseHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> SyncProductDataWithServerResponseRecieved
+        {
+            add { productDataSyncHandler += value; }
+            remove { productDataSyncHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> FetchProfileImageResponseReceived
+        {
+            add { fetchProfileImageResponseHandler += value; }
+            remove { fetchProfileImageResponseHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> OnMasterKeyReceived
+        {
+            add { masterKeyHandler += value; }
+            remove { masterKeyHandler -= value; }
+        }
+        public event EventHandler<SynchronizeErrorEventArgs> OnSynchronizeError
+        {
+            add { synchronizeErrorHandler += value; }
+            remove { synchronizeErrorHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> GetGarletixCheckResponseReceived
+        {
+            add { firstCheckResponseHandler += value; }
+            remove { firstCheckResponseHandler -= value; }
+        }
+        public event EventHandler<RestServiceResponseEventArgs> GetCompanyResponseReceived
+        {
+            add { companyCheckResponseHandler += value; }
+            remove { companyCheckResponseHandler -= value; }
+        }
+
+        public event EventHandler OnSynchronizeComplete
+        {
+            add { synchronizeCompleteHandler += value; }
+            remove { synchronizeCompleteHandler -= value; }
+        }
+        public event EventHandler ProfileImageDownloadComplete
+        {
+            add { ProfileImageDownloaded += value; }
+            remove { ProfileImageDownloaded -= value; }
+        }
+        public event EventHandler DeleteExpiredProducts
+        {
+            add { SynchronizeCompleted += value; }
+            remove { SynchronizeCompleted -= value; }
+        }
+        public event EventHandler SavePersistentLogInData
+        {
+            add { savePersistentLogInDataHandler += value; }
+            remove { savePersistentLogInDataHandler -= value; }
+        }
+        public event EventHandler<LogOutEventArgs> LogOut
+        {
+            add { logOutHandler += value; }
+            remove { logOutHandler -= value; }
+        }
+
+        public event EventHandler HideLogInScreenEvent
+        {
+            add { LogInHidden += value; }
+            remove { LogInHidden -= value; }
+        }
+    }
+}
