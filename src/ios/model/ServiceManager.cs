@@ -5,17 +5,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using evranex.com.utils;
-using evranex.com.storage;
 using evranex.com.magic.vo;
-using evranex.com.magic.log;
-using evranex.com.magic.vo.response;
 using evranex.com.magic.config;
-using evranex.com.magic.request;
 using evranex.com.magic.enums;
 using System.Runtime.Serialization.Json;
 using System.Net.Security;
 using evranex;
-using evranex.com.security;
 
 namespace evranex.com.magic.model {
     public partial class ServiceManager {

@@ -14,12 +14,8 @@ using evranex.com.magic.events;
 using evranex.com.magic.constants;
 using System.Data;
 using Newtonsoft.Json;
-using evranex.com.magic.service;
 using evranex.com.magic.enums;
 using System.Net.NetworkInformation;
-using evranex.com.magic.service.vo;
-using evranex.com.utils.csecure;
-using evranex.com.magic.upgrade;
 
 namespace evranex.com.magic.model
 {

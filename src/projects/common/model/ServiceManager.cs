@@ -4,9 +4,7 @@ using evranex.com.utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using evranex.com.database;
 using evranex.com.magic.config;
-using evranex.com.magic.iface;
 using evranex.com.magic.vo;
 using System.Dynamic;
 #endregion

@@ -1,0 +1,34 @@
+namespace evranex.com.magic.enums
+{
+    public enum ProductType
+    {
+        PRODUCT_TYPE_NONE,
+        PRODUCT_TYPE_EBOOK,
+        PRODUCT_TYPE_AUDIO,
+        PRODUCT_TYPE_VIDEO,
+        PRODUCT_TYPE_GAME,
+        PRODUCT_TYPE_SIMULATION,
+        PRODUCT_TYPE_SCORM,
+        PRODUCT_TYPE_PDF,
+        PRODUCT_TYPE_RESOURCE_LINK,
+        PRODUCT_TYPE_WORD,
+        PRODUCT_TYPE_EXCEL,
+        PRODUCT_TYPE_POWERPOINT,
+        PRODUCT_TYPE_COURSE,
+        PRODUCT_TYPE_ASSESSMENT,
+        PRODUCT_TYPE_FOLDER,
+        PRODUCT_TYPE_WEBLINK,
+        PRODUCT_TYPE_LTI,
+        Book,
+        App,
+        MyTools_Link,
+        MyTools_Application,
+        SocialLink,
+        SocialLinkImage,
+        SocialLinkVideo,
+        DTBView,
+        htmlview,
+        webview,
+        dtb
+    }
+}

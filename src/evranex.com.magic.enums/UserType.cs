@@ -1,0 +1,8 @@
+namespace evranex.com.magic.enums
+{
+    public enum UserType
+    {
+        LEARNER,
+        TEACHER
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace evranex.com.magic.events
+{
+    public class LogOutEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+}

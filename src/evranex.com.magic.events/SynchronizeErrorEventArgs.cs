@@ -1,0 +1,10 @@
+using System;
+
+namespace evranex.com.magic.events
+{
+    public class SynchronizeErrorEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+        public bool DisplayPopup { get; set; }
+    }
+}

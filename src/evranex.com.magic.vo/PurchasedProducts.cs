@@ -1,0 +1,7 @@
+namespace evranex.com.magic.vo
+{
+    public class PurchasedProducts
+    {
+        public string ID { get; set; }
+    }
+}
