@@ -82,7 +82,6 @@ namespace evranex.com.magic.vo
         public string Genre { get; set; }
         public string LexileLevel { get; set; }
         public string DraReadingLevel { get; set; }
-        public string DRAROVOReadingLevel { get; set; }
         public string GuidedReadingLevel { get; set; }
         public string TCMReadingLevel { get; set; }
         public string Language { get; set; }

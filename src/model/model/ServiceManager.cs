@@ -346,6 +346,7 @@ namespace evranex.com.magic.model
                     objProduct.KeyWords = DecodeData(objDataRow["KeyWords"].ToString());
                     objProduct.ReaderThemeID = objDataRow["ReaderThemeID"].ToString();
                     objProduct.ReaderThemeVersion = strReaderThemeVersion;
+                    objProduct.ThumbnailVersion = strThumbnailVersion;
 
                     DataSet objProductFilterInfo = DatabaseManager.Instance.FetchProductFilterInfo(objProduct.ID, "");
                     if (objProductFilterInfo != null)
@@ -395,7 +396,6 @@ namespace evranex.com.magic.model
                     objProduct.BookType = Convert.ToString(objDataRow["BookType"]);
                     objProduct.Publisher = Convert.ToString(objDataRow["Publisher"]);
                     objProduct.ReadingEarly = Convert.ToString(objDataRow["ReadingEarly"]);
-                    objProduct.DRAROVOReadingLevel = Convert.ToString(objDataRow["DRAROVOReadingLevel"]);
 
                     objProduct.AgeFrom = Convert.ToString(objDataRow["AgeFrom"]);
                     objProduct.AgeTo = Convert.ToString(objDataRow["AgeTo"]);
