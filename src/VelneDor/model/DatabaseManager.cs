@@ -2124,7 +2124,7 @@ namespace evranex.com.magic.model
                 bool bUpgradeFrom1121 = bUpgradeFrom1114 || strVersion == "1.12.1" || strVersion == "1.12.2" || strVersion == "1.14.1" || strVersion == "1.14.2" || strVersion == "1.14.3" || strVersion == "1.14.4";
                 bool bUpgradeFrom1161 = bUpgradeFrom1121 || strVersion == "1.16.1";
                 bool bUpgradeFrom1163 = bUpgradeFrom1161 || strVersion == "1.16.3";
-                bool bUpgradeFrom1172 = strVersion == "0" || strVersion == "1.17.2";
+                bool bUpgradeFrom1172 = bUpgradeFrom1163 || strVersion == "0" || strVersion == "1.17.2";
                 bool bUpgradeFrom200 = bUpgradeFrom1172 || strVersion == "2.0.0" || strVersion == "2.1.1";
 
                 if (strVersion == "0")
