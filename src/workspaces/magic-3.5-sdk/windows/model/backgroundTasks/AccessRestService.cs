@@ -159,6 +159,7 @@ namespace evranex.com.magic.backgroundTasks {
 
             // Read to end of content data.
             string sResponse = resReader.ReadToEnd();
+            res.Close();
 
 
             // Name-Value pair content with ContentType :: "application/x-www-form-urlencoded"
@@ -210,6 +211,7 @@ namespace evranex.com.magic.backgroundTasks {
 
             StreamReader streamContentReader = new StreamReader(webResponse.GetResponseStream());
             string reponseBody = streamContentReader.ReadToEnd();
+            webResponse.Close();
 
             // Convert JSON to dynamic object
             _dynObj = JsonConvert.DeserializeObject(reponseBody);
