@@ -1,5 +1,6 @@
 // Stand-in for the EvraNex content server's sign-in (GetTokenURL): a plain stand-in that decrypts the userName and
-// password GetToken sends, with the key the request carries, and answers the token of a user its records hold.
+// password GetToken sends, with the key the request carries, and answers the token of a user its records hold; a Campion
+// sign-in names its user by the campionAccessToken the records give it.
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -20,7 +21,7 @@ namespace evranex.stubs.server
 
         /// <summary>
         /// {"object":{"code":200,"token","userName","firstName","userType"}} for the user whose name and password the body
-        /// carries, else code 1001; so too when they can't be decrypted (Campion's placeholders, Tally's key sent as "key").
+        /// carries, or, for Campion, whose campionAccessToken is campionSO.accessToken; else code 1001.
         /// </summary>
         public static object Answer(Call objCall, JObject objUsers)
         {
@@ -28,9 +29,11 @@ namespace evranex.stubs.server
             {
                 JToken objBody = objCall.Json["object"];
                 string strIV = (string)objBody["key"];
-                string strUserName = Decrypt((string)objBody["userName"], strIV);
-                JObject objUser = objUsers[strUserName] as JObject;
-                if (objUser != null && (string)objUser["password"] == Decrypt((string)objBody["password"], strIV))
+                string strCampion = (string)objBody.SelectToken("campionSO.accessToken");
+                string strUserName = strCampion == null ? Decrypt((string)objBody["userName"], strIV)
+                    : objUsers.Properties().FirstOrDefault(p => (string)p.Value["campionAccessToken"] == strCampion)?.Name;
+                JObject objUser = strUserName == null ? null : objUsers[strUserName] as JObject;
+                if (objUser != null && (strCampion != null || (string)objUser["password"] == Decrypt((string)objBody["password"], strIV)))
                 {
                     return Answers.Wrap(new { code = 200, token = objUser["token"], userName = strUserName, firstName = objUser["firstName"], userType = objUser["userType"] });
                 }

@@ -132,19 +132,21 @@ namespace Backend.Tests
         public void D6_CollectionsAreRenamedFilledMovedAndDeleted()
         {
             TestHost.NewUserData();
-            int a = Db.AddProductCollection("Sea"), b = Db.AddProductCollection("Land");
-            Db.UpdateEditableCollectionItems(new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(a, "Ocean") });
+            Assert.False(Db.IsCollectionNameExist("Mira's Picks"));
+            int a = Db.AddProductCollection("Mira's Picks"), b = Db.AddProductCollection("Land");
+            Assert.True(Db.IsCollectionNameExist("mira's picks"));
+            Db.UpdateEditableCollectionItems(new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(a, "Mira's Club") });
             List<string> objIDs = new List<string> { "7", "8" };
             Db.AddProductsToCollection(objIDs, a);
             Db.MoveProductsToNewCollection(objIDs, a, b);
             Assert.Empty(Rows(Db.GetProductsForCollection(a)));
             Assert.Equal(objIDs, Col(Db.GetProductsForCollection(b), "PRODUCT_ID"));
-            Assert.True(Db.IsCollectionNameExist("ocean"));
-            Assert.False(Db.IsCollectionNameExist("Sea"));
+            Assert.True(Db.IsCollectionNameExist("mira's club"));
+            Assert.False(Db.IsCollectionNameExist("Mira's Picks"));
 
             Db.DeleteProductCollection(b);
             Assert.Empty(Rows(Db.GetProductsForCollection(b)));
-            Assert.Equal(new[] { "Ocean" }, Col(Db.FetchAllProductCollections(), "COLLECTION_NAME"));
+            Assert.Equal(new[] { "Mira's Club" }, Col(Db.FetchAllProductCollections(), "COLLECTION_NAME"));
         }
 
         [Fact]

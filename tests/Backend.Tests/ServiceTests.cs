@@ -271,12 +271,13 @@ namespace Backend.Tests
         {
             NewUserData();
             // Per argument of GetToken after the password (Clever, SalesForce, TCM Clever, Campion, Google, ClassLink, Tally): the value and where the body carries it.
+            // Each answers the user's token: by the credentials, or for Campion by the user's access token.
             string[][] arrCases =
             {
                 new[] { "\"code\":\"c1\"", "object.cleverSo.code", "c1" },
                 new[] { "\"salesForceSO\":{\"token\":\"s1\"}", "object.salesForceSO.token", "s1" },
                 new[] { "\"tcmCleverSO\":{\"code\":\"t1\"}", "object.tcmCleverSO.code", "t1" },
-                new[] { "a1", "object.campionSO.accessToken", "a1" },
+                new[] { "camp-learner1", "object.campionSO.accessToken", "camp-learner1" },
                 new[] { "g1", "object.googleClassroomSO.accessToken", "g1" },
                 new[] { "l1", "object.classLinkSO.code", "l1" },
                 new[] { "yes", "object.tallySO.userName", null },
@@ -285,12 +286,14 @@ namespace Backend.Tests
             {
                 string[] arrArgs = new string[7];
                 arrArgs[i] = arrCases[i][0];
-                On(nameof(ServiceManager.OnGetTokenResponseReceived), () => Service.GetToken("learner1", "secret1", arrArgs[0], arrArgs[1], arrArgs[2], arrArgs[3], arrArgs[4], arrArgs[5], arrArgs[6]));
+                dynamic r = On(nameof(ServiceManager.OnGetTokenResponseReceived), () => Service.GetToken("learner1", "secret1", arrArgs[0], arrArgs[1], arrArgs[2], arrArgs[3], arrArgs[4], arrArgs[5], arrArgs[6]));
                 JObject objBody;
                 lock (Server.Requests) objBody = JObject.Parse(Server.Requests.Last(r => r.Key == "services/user/getToken.json").Value);
                 Assert.Equal(arrCases[i][2] ?? (string)objBody["object"]["userName"], (string)objBody.SelectToken(arrCases[i][1]));
                 Assert.Equal("evranex", (string)objBody["object"]["tenant"]);
+                Assert.Equal(TOKEN, (string)r.token);
             }
+            Assert.Equal(1001, (int)On(nameof(ServiceManager.OnGetTokenResponseReceived), () => Service.GetToken("learner1", "secret1", strCampion: "unknown")).code);
         }
 
         [Fact]

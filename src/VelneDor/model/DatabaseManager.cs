@@ -597,7 +597,7 @@ namespace evranex.com.magic.model
             try
             {
 
-                string strFetchQuery = "select count('COLLECTION_ID') from " + PRODUCT_COLLECTION_TABLE + " where Lower(COLLECTION_NAME) = '" + collectionName.ToLower() + "'";
+                string strFetchQuery = "select count('COLLECTION_ID') from " + PRODUCT_COLLECTION_TABLE + " where Lower(COLLECTION_NAME) = '" + collectionName.ToLower().Replace("'", "''") + "'";
 
                 SQLiteCommand sqlCom = new SQLiteCommand(strFetchQuery, _objDBConnection);
                 SQLiteDataAdapter dataSetProductCollections = new SQLiteDataAdapter();
@@ -679,7 +679,7 @@ namespace evranex.com.magic.model
             for (int iIndex = 0; iIndex < objList.Count; iIndex++)
             {
                 var item = objList[iIndex];
-                strUpdateEditableCollectionItemQuery = strUpdateEditableCollectionItemQuery + "('" + item.Key + "','" + item.Value + "', 1)";
+                strUpdateEditableCollectionItemQuery = strUpdateEditableCollectionItemQuery + "('" + item.Key + "','" + item.Value.Replace("'", "''") + "', 1)";
                 if (iIndex < objList.Count - 1)
                     strUpdateEditableCollectionItemQuery = strUpdateEditableCollectionItemQuery + ",";
             }

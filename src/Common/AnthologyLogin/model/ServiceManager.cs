@@ -74,7 +74,7 @@ namespace evranex.com.magic.model
                     sbXMLTally.Append(",\"tenant\":\"");
                     sbXMLTally.Append(Config.Tenant);
                     sbXMLTally.Append("\",\"key\":\"");
-                    sbXMLTally.Append(strKeyString);
+                    sbXMLTally.Append(strIVPassed);
                     sbXMLTally.Append("\"}}");
                     GetResponseFromRESTServicesWithPostData(Config.GetTokenURL, sbXMLTally.ToString(), OnResponseReceived(getTokenResponseHandler));
                     bTallyRequestSent = true;
