@@ -23,7 +23,8 @@ namespace evranex.com.magic.model
         public event EventHandler<FileDownloadCompletedEventArgs> DownloadCompleted;
 
         /// <summary>
-        /// Starts downloading strURL to strPath. bResume appends to a partly downloaded file;
+        /// Starts downloading strURL to strPath. bResume appends to a partly downloaded file the rest
+        /// that the server sends for its range (a whole file sent instead replaces it);
         /// else bOverwrite replaces an existing file, and without it an existing file is an error.
         /// </summary>
         public void DowloadFileAsync(string strURL, string strPath, object objUserToken, bool bResume, bool bOverwrite)
@@ -71,21 +72,28 @@ namespace evranex.com.magic.model
                 _objRequest.AddRange(lExisting);
             }
             using (WebResponse objResponse = _objRequest.GetResponse())
-            using (Stream objInput = objResponse.GetResponseStream())
-            using (FileStream objOutput = new FileStream(strPath, bResume ? FileMode.Append : (bOverwrite ? FileMode.Create : FileMode.CreateNew)))
             {
-                long lTotal = lExisting + objResponse.ContentLength;
-                long lReceived = lExisting;
-                byte[] arrBuffer = new byte[BUFFER_SIZE];
-                int iRead;
-                while (!_bCancelled && (iRead = objInput.Read(arrBuffer, 0, arrBuffer.Length)) > 0)
+                if (((HttpWebResponse)objResponse).StatusCode != HttpStatusCode.PartialContent)
                 {
-                    objOutput.Write(arrBuffer, 0, iRead);
-                    lReceived += iRead;
-                    EventHandler<FileDownloadProgressChangedEventArgs> handler = DownloadProgressChanged;
-                    if (handler != null)
+                    // the server ignored the range and sends the whole file, which replaces the part
+                    lExisting = 0;
+                }
+                using (Stream objInput = objResponse.GetResponseStream())
+                using (FileStream objOutput = new FileStream(strPath, lExisting > 0 ? FileMode.Append : (bResume || bOverwrite ? FileMode.Create : FileMode.CreateNew)))
+                {
+                    long lTotal = lExisting + objResponse.ContentLength;
+                    long lReceived = lExisting;
+                    byte[] arrBuffer = new byte[BUFFER_SIZE];
+                    int iRead;
+                    while (!_bCancelled && (iRead = objInput.Read(arrBuffer, 0, arrBuffer.Length)) > 0)
                     {
-                        handler(this, new FileDownloadProgressChangedEventArgs { userToken = objUserToken, TotalBytesToReceive = lTotal, BytesReceived = lReceived });
+                        objOutput.Write(arrBuffer, 0, iRead);
+                        lReceived += iRead;
+                        EventHandler<FileDownloadProgressChangedEventArgs> handler = DownloadProgressChanged;
+                        if (handler != null)
+                        {
+                            handler(this, new FileDownloadProgressChangedEventArgs { userToken = objUserToken, TotalBytesToReceive = lTotal, BytesReceived = lReceived });
+                        }
                     }
                 }
             }

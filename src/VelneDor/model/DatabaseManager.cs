@@ -142,14 +142,14 @@ namespace evranex.com.magic.model
                 strAddQuery = "Insert into Products " +
                     "(ProductId, ProductType, Title, Author, ListThumbnailPath, GridThumbnailPath, ThumbnailHeight, ThumbnailWidth, MetaData,Version, ISBN10, ISBN13, ReadingLevel, IsProductDownloaded, ProductServerPath, UDID, " +
                     "Downloaded, TotalSize, modified_date,Subject,Subject2, RenderMetadata, SysDate, SubStartDate, SubExpiryDate, ProductOrder, OptionalUpdate, ForceUpdate, KeyWords, ReaderThemeID, ResourceType, ThumbnailVersion, LaunchToolId, LaunchToolType,folder,parent,Favourite,Assigned,Genre,LexileLevel,DraReadingLevel,GuidedReadingLevel,Language,GradeFrom,GradeTo,GradeLevel,BookType,Publisher,ReadingEarly,TCMReadingLevel,AgeFrom,AgeTo) " +
-                    "Values ('" + objProduct.ID + "' , '" + EncodeString(Convert.ToInt32(objProduct.Type).ToString()) + "', '" + EncodeString(objProduct.Name.Replace("'", "''")) +
-                    "' , '" + EncodeString(objProduct.Author.Replace("'", "''")) + "' , '" + EncodeString(objProduct.ListImagePath) + "' , '" + EncodeString(objProduct.GridImagePath) +
+                    "Values ('" + objProduct.ID + "' , '" + EncodeString(Convert.ToInt32(objProduct.Type).ToString()) + "', '" + EncodeString(objProduct.Name).Replace("'", "''") +
+                    "' , '" + EncodeString(objProduct.Author).Replace("'", "''") + "' , '" + EncodeString(objProduct.ListImagePath) + "' , '" + EncodeString(objProduct.GridImagePath) +
                     "' , '" + EncodeString(objProduct.ThumbnailHeight.ToString()) + "' , '" + EncodeString(objProduct.ThumbnailWidth.ToString()) + "' , '" +
-                    EncodeString(objProduct.Description.Replace("'", "''")) + "' , '" + EncodeString(objProduct.Version.ToString()) + "' , '" + EncodeString(objProduct.ISBN10) +
-                    "' , '" + EncodeString(objProduct.ISBN13) + "' , '" + EncodeString(objProduct.ReadingLevel.Replace("'", "''")) + "', 'NO', '" + EncodeString(objProduct.ProductServerPath) +
-                    "', '" + EncodeString(objProduct.UDID) + "', '" + EncodeString(objProduct.DownloadedSize.ToString()) + "'," + objProduct.TotalSize + ", '" + EncodeString(objProduct.ModifiedDate) + "','" + EncodeString(ReplaceExtraCharacters(objProduct.Subject)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.Subject2)) + "' , '" + EncodeString(objProduct.RenderMetadata)
+                    EncodeString(objProduct.Description).Replace("'", "''") + "' , '" + objProduct.Version.ToString() + "' , '" + EncodeString(objProduct.ISBN10) +
+                    "' , '" + EncodeString(objProduct.ISBN13) + "' , '" + EncodeString(objProduct.ReadingLevel).Replace("'", "''") + "', 'NO', '" + EncodeString(objProduct.ProductServerPath) +
+                    "', '" + EncodeString(objProduct.UDID) + "', '" + EncodeString(objProduct.DownloadedSize.ToString()) + "'," + objProduct.TotalSize + ", '" + EncodeString(objProduct.ModifiedDate) + "','" + ReplaceExtraCharacters(EncodeString(objProduct.Subject)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.Subject2)) + "' , '" + EncodeString(objProduct.RenderMetadata)
                     + "', '" + EncodeString(objProduct.SysDate) + "', '" + EncodeString(objProduct.SubStartDate) + "', '" + EncodeString(objProduct.SubExpiryDate) + "', " + objProduct.ProductOrder +
-                   ", '" + EncodeString(objProduct.OptionalUpdate.ToString()) + "', '" + EncodeString(objProduct.ForceUpdate.ToString()) + "', '" + EncodeString(objProduct.KeyWords.ToString()) + "', '" + objProduct.ReaderThemeID.ToString() + "', '" + EncodeString(objProduct.ResourceType.ToString()) + "', '" + EncodeString(objProduct.ThumbnailVersion.ToString()) + "', '" + EncodeString(objProduct.LaunchToolId.ToString()) + "', '" + EncodeString(objProduct.LaunchToolType.ToString()) + "', '" + objProduct.Folder.ToString() + "', '" + objProduct.Parent.ToString() + "', '" + objProduct.Favourite.ToString() + "', '" + objProduct.Assigned.ToString() + "', '" + EncodeString(ReplaceExtraCharacters(objProduct.Genre)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.LexileLevel)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.DraReadingLevel)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.GuidedReadingLevel)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.Language)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.GradeFrom)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.GradeTo)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.GradeLevel)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.BookType)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.Publisher)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.ReadingEarly)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.TCMReadingLevel)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.AgeFrom)) + "' , '" + EncodeString(ReplaceExtraCharacters(objProduct.AgeTo)) +
+                   ", '" + EncodeString(objProduct.OptionalUpdate.ToString()) + "', '" + EncodeString(objProduct.ForceUpdate.ToString()) + "', '" + EncodeString(objProduct.KeyWords.ToString()) + "', '" + objProduct.ReaderThemeID.ToString() + "', '" + EncodeString(objProduct.ResourceType.ToString()) + "', '" + EncodeString(objProduct.ThumbnailVersion.ToString()) + "', '" + EncodeString(objProduct.LaunchToolId.ToString()) + "', '" + EncodeString(objProduct.LaunchToolType.ToString()) + "', '" + objProduct.Folder.ToString() + "', '" + objProduct.Parent.ToString() + "', '" + objProduct.Favourite.ToString() + "', '" + objProduct.Assigned.ToString() + "', '" + ReplaceExtraCharacters(EncodeString(objProduct.Genre)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.LexileLevel)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.DraReadingLevel)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.GuidedReadingLevel)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.Language)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.GradeFrom)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.GradeTo)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.GradeLevel)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.BookType)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.Publisher)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.ReadingEarly)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.TCMReadingLevel)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.AgeFrom)) + "' , '" + ReplaceExtraCharacters(EncodeString(objProduct.AgeTo)) +
                 "')";
 
                 ExecuteCommand(strAddQuery, true);
@@ -177,17 +177,17 @@ namespace evranex.com.magic.model
             try
             {
                 strAddQuery = string.Empty;
-                strAddQuery = "UPDATE Products set ProductType = '" + EncodeString(Convert.ToInt32(objProduct.Type).ToString()) + "', Title = '" + EncodeString(objProduct.Name.Replace("'", "''")) +
-              "', Author = '" + EncodeString(objProduct.Author.Replace("'", "''")) + "', ListThumbnailPath = '" + EncodeString(objProduct.ListImagePath) +
+                strAddQuery = "UPDATE Products set ProductType = '" + EncodeString(Convert.ToInt32(objProduct.Type).ToString()) + "', Title = '" + EncodeString(objProduct.Name).Replace("'", "''") +
+              "', Author = '" + EncodeString(objProduct.Author).Replace("'", "''") + "', ListThumbnailPath = '" + EncodeString(objProduct.ListImagePath) +
               "', GridThumbnailPath = '" + EncodeString(objProduct.GridImagePath) + "', ThumbnailHeight = '" + EncodeString(objProduct.ThumbnailHeight.ToString()) +
-              "', ThumbnailWidth = '" + EncodeString(objProduct.ThumbnailWidth.ToString()) + "', MetaData = '" + EncodeString(objProduct.Description.Replace("'", "''")) +
-              "', ISBN10 = '" + EncodeString(objProduct.ISBN10) + "', ISBN13 = '" + EncodeString(objProduct.ISBN13) + "', ReadingLevel = '" + EncodeString(objProduct.ReadingLevel.Replace("'", "''"))
-              + "', ProductServerPath = '" + EncodeString(objProduct.ProductServerPath) + "', UDID = '" + EncodeString(objProduct.UDID) + "', Subject = '" + EncodeString(objProduct.Subject) + "', Subject2 = '" + EncodeString(objProduct.Subject2) + "', RenderMetadata = '" + EncodeString(objProduct.RenderMetadata) +
+              "', ThumbnailWidth = '" + EncodeString(objProduct.ThumbnailWidth.ToString()) + "', MetaData = '" + EncodeString(objProduct.Description).Replace("'", "''") +
+              "', ISBN10 = '" + EncodeString(objProduct.ISBN10) + "', ISBN13 = '" + EncodeString(objProduct.ISBN13) + "', ReadingLevel = '" + EncodeString(objProduct.ReadingLevel).Replace("'", "''")
+              + "', ProductServerPath = '" + EncodeString(objProduct.ProductServerPath) + "', UDID = '" + EncodeString(objProduct.UDID) + "', Subject = '" + ReplaceExtraCharacters(EncodeString(objProduct.Subject)) + "', Subject2 = '" + ReplaceExtraCharacters(EncodeString(objProduct.Subject2)) + "', RenderMetadata = '" + EncodeString(objProduct.RenderMetadata) +
               "', SysDate = '" + EncodeString(objProduct.SysDate) + "', SubStartDate = '" + EncodeString(objProduct.SubStartDate) + "', SubExpiryDate = '" + EncodeString(objProduct.SubExpiryDate) + "', ProductOrder = '" + objProduct.ProductOrder +
               "', OptionalUpdate = '" + EncodeString(bOptionalUpdate.ToString()) + "', ForceUpdate = '" + EncodeString(bForceUpdate.ToString()) +
                "', Version = '" + objProduct.Version.ToString() + "', KeyWords = '" + EncodeString(objProduct.KeyWords.ToString()) + "', ReaderThemeID = '" + objProduct.ReaderThemeID.ToString() + "', ResourceType = '" + EncodeString(objProduct.ResourceType.ToString()) +
               "', Folder = '" + objProduct.Folder.ToString() + "', Parent = '" + EncodeString(objProduct.Parent.ToString()) +
-              "', LaunchToolId = '" + EncodeString(objProduct.LaunchToolId.ToString()) + "', LaunchToolType = '" + EncodeString(objProduct.LaunchToolType.ToString()) + "', Favourite = '" + objProduct.Favourite.ToString() + "', Assigned = '" + objProduct.Assigned.ToString() + "', Genre = '" + EncodeString(objProduct.Genre.Replace("'", "''")) + "', LexileLevel = '" + EncodeString(objProduct.LexileLevel.Replace("'", "''")) + "', DraReadingLevel = '" + EncodeString(objProduct.DraReadingLevel.ToString()) + "', GuidedReadingLevel = '" + EncodeString(objProduct.GuidedReadingLevel.Replace("'", "''")) + "', Language = '" + EncodeString(objProduct.Language.Replace("'", "''")) + "', GradeFrom = '" + EncodeString(objProduct.GradeFrom.Replace("'", "''")) + "', GradeTo = '" + EncodeString(objProduct.GradeTo.Replace("'", "''")) + "', GradeLevel = '" + EncodeString(objProduct.GradeLevel.Replace("'", "''")) + "', BookType = '" + EncodeString(objProduct.BookType.Replace("'", "''")) + "', Publisher = '" + EncodeString(objProduct.Publisher.Replace("'", "''")) + "', ReadingEarly = '" + EncodeString(objProduct.ReadingEarly.Replace("'", "''")) + "', TCMReadingLevel = '" + EncodeString(objProduct.TCMReadingLevel.Replace("'", "''")) + "', AgeFrom = '" + EncodeString(objProduct.AgeFrom.Replace("'", "''")) + "', AgeTo = '" + EncodeString(objProduct.AgeTo.Replace("'", "''")) + "' where ProductId = '" + objProduct.ID + "'";
+              "', LaunchToolId = '" + EncodeString(objProduct.LaunchToolId.ToString()) + "', LaunchToolType = '" + EncodeString(objProduct.LaunchToolType.ToString()) + "', Favourite = '" + objProduct.Favourite.ToString() + "', Assigned = '" + objProduct.Assigned.ToString() + "', Genre = '" + EncodeString(objProduct.Genre).Replace("'", "''") + "', LexileLevel = '" + EncodeString(objProduct.LexileLevel).Replace("'", "''") + "', DraReadingLevel = '" + EncodeString(objProduct.DraReadingLevel.ToString()) + "', GuidedReadingLevel = '" + EncodeString(objProduct.GuidedReadingLevel).Replace("'", "''") + "', Language = '" + EncodeString(objProduct.Language).Replace("'", "''") + "', GradeFrom = '" + EncodeString(objProduct.GradeFrom).Replace("'", "''") + "', GradeTo = '" + EncodeString(objProduct.GradeTo).Replace("'", "''") + "', GradeLevel = '" + EncodeString(objProduct.GradeLevel).Replace("'", "''") + "', BookType = '" + EncodeString(objProduct.BookType).Replace("'", "''") + "', Publisher = '" + EncodeString(objProduct.Publisher).Replace("'", "''") + "', ReadingEarly = '" + EncodeString(objProduct.ReadingEarly).Replace("'", "''") + "', TCMReadingLevel = '" + EncodeString(objProduct.TCMReadingLevel).Replace("'", "''") + "', AgeFrom = '" + EncodeString(objProduct.AgeFrom).Replace("'", "''") + "', AgeTo = '" + EncodeString(objProduct.AgeTo).Replace("'", "''") + "' where ProductId = '" + objProduct.ID + "'";
 
                 ExecuteCommand(strAddQuery, true);
                 strAddQuery = string.Empty;
@@ -440,9 +440,9 @@ namespace evranex.com.magic.model
             strUpdateQuery.Append(" set ProductType='");
             strUpdateQuery.Append(EncodeString(Convert.ToInt32(objProduct.Type).ToString()));
             strUpdateQuery.Append("',Title='");
-            strUpdateQuery.Append(EncodeString(objProduct.Name.Replace("'", "''")));
+            strUpdateQuery.Append(EncodeString(objProduct.Name).Replace("'", "''"));
             strUpdateQuery.Append("',Author='");
-            strUpdateQuery.Append(EncodeString(objProduct.Author.Replace("'", "''")));
+            strUpdateQuery.Append(EncodeString(objProduct.Author).Replace("'", "''"));
             strUpdateQuery.Append("',ListThumbnailPath='");
             strUpdateQuery.Append(EncodeString(objProduct.ListImagePath));
             strUpdateQuery.Append("',GridThumbnailPath='");
@@ -452,13 +452,13 @@ namespace evranex.com.magic.model
             strUpdateQuery.Append("',ThumbnailWidth='");
             strUpdateQuery.Append(EncodeString(objProduct.ThumbnailWidth.ToString()));
             strUpdateQuery.Append("', MetaData='");
-            strUpdateQuery.Append(EncodeString(objProduct.Description.Replace("'", "''")));
+            strUpdateQuery.Append(EncodeString(objProduct.Description).Replace("'", "''"));
             strUpdateQuery.Append("', ISBN10='");
             strUpdateQuery.Append(EncodeString(objProduct.ISBN10));
             strUpdateQuery.Append("', ISBN13='");
             strUpdateQuery.Append(EncodeString(objProduct.ISBN13));
             strUpdateQuery.Append("', ReadingLevel='");
-            strUpdateQuery.Append(EncodeString(objProduct.ReadingLevel.Replace("'", "''")));
+            strUpdateQuery.Append(EncodeString(objProduct.ReadingLevel).Replace("'", "''"));
             strUpdateQuery.Append("', ProductServerPath='");
             strUpdateQuery.Append(EncodeString(objProduct.ProductServerPath));
             strUpdateQuery.Append("', UDID='");
@@ -486,7 +486,7 @@ namespace evranex.com.magic.model
             strUpdateQuery.Append("', Parent='");
             strUpdateQuery.Append(EncodeString(string.IsNullOrEmpty(objProduct.Parent) ? string.Empty : objProduct.Parent.ToString()));
             strUpdateQuery.Append("', Version='");
-            strUpdateQuery.Append(EncodeString(string.IsNullOrEmpty(objProduct.Version) ? string.Empty : objProduct.Version.ToString()));
+            strUpdateQuery.Append(string.IsNullOrEmpty(objProduct.Version) ? string.Empty : objProduct.Version.ToString());
             strUpdateQuery.Append("', KeyWords='");
             strUpdateQuery.Append(EncodeString(objProduct.KeyWords.ToString()));
             strUpdateQuery.Append("', ResourceType='");
@@ -746,11 +746,11 @@ namespace evranex.com.magic.model
                 StringBuilder strFetchQuery = new StringBuilder();
                 strFetchQuery.Append("select Product_data from ");
                 strFetchQuery.Append(PRODUCT_INFORMATION_TABLE);
-                strFetchQuery.Append(" where isDirty = 'false' and ProductID='[ProductID]' and Login_ID='[Login_ID]'");
-                strFetchQuery.Replace("[ProductID]", strProductID);
-                strFetchQuery.Replace("[Login_ID]", strUserName);
+                strFetchQuery.Append(" where isDirty = 'false' and ProductID=@ProductID and Login_ID=@Login_ID");
 
                 SQLiteCommand sqlCom = new SQLiteCommand(strFetchQuery.ToString(), _objDBConnection);
+                sqlCom.Parameters.AddWithValue("@ProductID", strProductID);
+                sqlCom.Parameters.AddWithValue("@Login_ID", strUserName);
                 SQLiteDataAdapter dataSetProductInformation = new SQLiteDataAdapter();
                 dataSetProductInformation.SelectCommand = sqlCom;
                 dtsProductInfo = new DataSet();
@@ -776,18 +776,20 @@ namespace evranex.com.magic.model
                 strFetchQuery.Append("UPDATE ");
                 strFetchQuery.Append(PRODUCT_INFORMATION_TABLE);
                 strFetchQuery.Append(" set isDirty = 'true' where ");
+                SQLiteParameter[] arrParameters = new SQLiteParameter[objTransactionIDs.Count];
                 for (int iIndex = 0; iIndex < objTransactionIDs.Count; iIndex++)
                 {
-                    strFetchQuery.Append("Transaction_Id='");
-                    strFetchQuery.Append(objTransactionIDs[iIndex]);
-                    strFetchQuery.Append("' ");
+                    strFetchQuery.Append("Transaction_Id=@Transaction_Id");
+                    strFetchQuery.Append(iIndex);
+                    strFetchQuery.Append(" ");
+                    arrParameters[iIndex] = new SQLiteParameter("@Transaction_Id" + iIndex, objTransactionIDs[iIndex]);
                     if (iIndex < objTransactionIDs.Count - 1)
                     {
                         strFetchQuery.Append(" or ");
                     }
                 }
                 strFetchQuery.Append(";");
-                ExecuteCommand(strFetchQuery.ToString(), true);
+                ExecuteCommand(strFetchQuery.ToString(), true, arrParameters);
             }
 
             catch (Exception e)
@@ -808,12 +810,8 @@ namespace evranex.com.magic.model
                 StringBuilder strFetchQuery = new StringBuilder();
                 strFetchQuery.Append("DELETE from ");
                 strFetchQuery.Append(PRODUCT_INFORMATION_TABLE);
-                strFetchQuery.Append(" where ProductID = '");
-                strFetchQuery.Append(strProductID);
-                strFetchQuery.Append("' and Login_ID = '");
-                strFetchQuery.Append(strLogInID);
-                strFetchQuery.Append("' COLLATE NOCASE and isDirty='true'");
-                ExecuteCommand(strFetchQuery.ToString(), true);
+                strFetchQuery.Append(" where ProductID = @ProductID and Login_ID = @Login_ID COLLATE NOCASE and isDirty='true'");
+                ExecuteCommand(strFetchQuery.ToString(), true, new SQLiteParameter("@ProductID", strProductID), new SQLiteParameter("@Login_ID", strLogInID));
             }
 
             catch (Exception e)
@@ -829,9 +827,10 @@ namespace evranex.com.magic.model
         public void InsertDataInProductsInfoTable(ProductData objData)
         {
             string strInsertQuery =
-                "Insert into ProductInformation (Transaction_ID, Login_ID, ProductID, Page_Num, Product_Data_Type, Product_Data, CreatedDate, LastModified, Action, isDirty) Values ('" +
-                objData.TransactionID + "' , '" + objData.LoginID + "' , '" + objData.ProductID + "' , '" + objData.PageNum + "' , '" + objData.DataType + "' , '" + objData.Data + "' , '" + objData.CreatedData + "' , '" + objData.LastModifiedDate + "' , '" + objData.Action + "' , '" + objData.IsDirty + "')";
-            ExecuteCommand(strInsertQuery, true);
+                "Insert into ProductInformation (Transaction_ID, Login_ID, ProductID, Page_Num, Product_Data_Type, Product_Data, CreatedDate, LastModified, Action, isDirty) Values (@TransactionID, @LoginID, @ProductID, @PageNum, @DataType, @Data, @CreatedData, @LastModifiedDate, @Action, @IsDirty)";
+            ExecuteCommand(strInsertQuery, true, new SQLiteParameter("@TransactionID", objData.TransactionID), new SQLiteParameter("@LoginID", objData.LoginID), new SQLiteParameter("@ProductID", objData.ProductID),
+                new SQLiteParameter("@PageNum", objData.PageNum), new SQLiteParameter("@DataType", objData.DataType), new SQLiteParameter("@Data", objData.Data), new SQLiteParameter("@CreatedData", objData.CreatedData),
+                new SQLiteParameter("@LastModifiedDate", objData.LastModifiedDate), new SQLiteParameter("@Action", objData.Action), new SQLiteParameter("@IsDirty", objData.IsDirty));
         }
 
         /// <summary>
@@ -844,19 +843,18 @@ namespace evranex.com.magic.model
 
             strUpdateQuery.Append("update ");
             strUpdateQuery.Append(PRODUCT_INFORMATION_TABLE);
-            strUpdateQuery.Append(" set Login_ID='[Login_ID]', ProductID='[ProductID]', Page_Num='[Page_Num]', Product_Data_Type='[Product_Data_Type]', Product_Data='[Product_Data]', LastModified='[LastModified]', Action='[Action]', isDirty='[isDirty]' WHERE Transaction_ID='[Transaction_ID]'");
+            strUpdateQuery.Append(" set Login_ID=@Login_ID, ProductID=@ProductID, Page_Num=@Page_Num, Product_Data_Type=@Product_Data_Type, Product_Data=@Product_Data, LastModified=@LastModified, Action=@Action, isDirty=@isDirty WHERE Transaction_ID=@Transaction_ID");
 
-            strUpdateQuery.Replace("[Login_ID]", objData.LoginID);
-            strUpdateQuery.Replace("[ProductID]", objData.ProductID);
-            strUpdateQuery.Replace("[Page_Num]", objData.PageNum);
-            strUpdateQuery.Replace("[Product_Data_Type]", objData.DataType);
-            strUpdateQuery.Replace("[Product_Data]", objData.Data);
-            strUpdateQuery.Replace("[LastModified]", objData.LastModifiedDate);
-            strUpdateQuery.Replace("[Action]", objData.Action);
-            strUpdateQuery.Replace("[isDirty]", objData.IsDirty);
-            strUpdateQuery.Replace("[Transaction_ID]", objData.TransactionID);
-
-            ExecuteCommand(strUpdateQuery.ToString(), true);
+            ExecuteCommand(strUpdateQuery.ToString(), true,
+                new SQLiteParameter("@Login_ID", objData.LoginID),
+                new SQLiteParameter("@ProductID", objData.ProductID),
+                new SQLiteParameter("@Page_Num", objData.PageNum),
+                new SQLiteParameter("@Product_Data_Type", objData.DataType),
+                new SQLiteParameter("@Product_Data", objData.Data),
+                new SQLiteParameter("@LastModified", objData.LastModifiedDate),
+                new SQLiteParameter("@Action", objData.Action),
+                new SQLiteParameter("@isDirty", objData.IsDirty),
+                new SQLiteParameter("@Transaction_ID", objData.TransactionID));
         }
 
         /// <summary>
@@ -872,13 +870,12 @@ namespace evranex.com.magic.model
                 StringBuilder strFetchQuery = new StringBuilder();
                 strFetchQuery.Append("select * from ");
                 strFetchQuery.Append(PRODUCT_INFORMATION_TABLE);
-                strFetchQuery.Append(" where Login_ID='[Login_ID]' COLLATE NOCASE AND ProductID='[ProductID]' AND Product_Data_Type='[Product_Data_Type]' AND Action<>'delete';");
-
-                strFetchQuery.Replace("[Login_ID]", objData.LoginID);
-                strFetchQuery.Replace("[ProductID]", objData.ProductID);
-                strFetchQuery.Replace("[Product_Data_Type]", objData.DataType);
+                strFetchQuery.Append(" where Login_ID=@Login_ID COLLATE NOCASE AND ProductID=@ProductID AND Product_Data_Type=@Product_Data_Type AND Action<>'delete';");
 
                 SQLiteCommand sqlCom = new SQLiteCommand(strFetchQuery.ToString(), _objDBConnection);
+                sqlCom.Parameters.AddWithValue("@Login_ID", objData.LoginID);
+                sqlCom.Parameters.AddWithValue("@ProductID", objData.ProductID);
+                sqlCom.Parameters.AddWithValue("@Product_Data_Type", objData.DataType);
                 SQLiteDataAdapter dataSetProductInformation = new SQLiteDataAdapter();
                 dataSetProductInformation.SelectCommand = sqlCom;
                 info = new DataSet();
@@ -898,8 +895,8 @@ namespace evranex.com.magic.model
         public void InsertTincanTransaction(TinCanTransaction objTransaction)
         {
             string strInsertQuery =
-                "Insert into ProductTinCanInformation (Transaction_ID, TinCanObject, additionalInfo) Values ('" + objTransaction.ID + "' , '" + objTransaction.Data + "' , '" + objTransaction.AdditionalInfo + "')";
-            ExecuteCommand(strInsertQuery, true);
+                "Insert into ProductTinCanInformation (Transaction_ID, TinCanObject, additionalInfo) Values (@ID, @Data, @AdditionalInfo)";
+            ExecuteCommand(strInsertQuery, true, new SQLiteParameter("@ID", objTransaction.ID), new SQLiteParameter("@Data", objTransaction.Data), new SQLiteParameter("@AdditionalInfo", objTransaction.AdditionalInfo));
         }
 
         /// <summary>
@@ -1291,13 +1288,13 @@ namespace evranex.com.magic.model
                 strModifiedDate = strModifiedDate == null ? DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) : strModifiedDate;
 
                 StringBuilder strInsertQuery = new StringBuilder();
-                strInsertQuery.Append("update AssignmentDetails set hasAttachment='true', ModifiedDate='[ModifiedDate]', TransactionID='[TransactionID]', TinCanObject='[TinCanObject]' where LoginID='[LoginID]' and AssignmentID='[AssignmentID]';");
-                strInsertQuery.Replace("[LoginID]", strUserName);
-                strInsertQuery.Replace("[ModifiedDate]", strModifiedDate);
-                strInsertQuery.Replace("[AssignmentID]", strAssignmentID);
-                strInsertQuery.Replace("[TransactionID]", objTransaction.ID);
-                strInsertQuery.Replace("[TinCanObject]", objTransaction.Data);
-                ExecuteCommand(strInsertQuery.ToString());
+                strInsertQuery.Append("update AssignmentDetails set hasAttachment='true', ModifiedDate=@ModifiedDate, TransactionID=@TransactionID, TinCanObject=@TinCanObject where LoginID=@LoginID and AssignmentID=@AssignmentID;");
+                ExecuteCommand(strInsertQuery.ToString(), false,
+                    new SQLiteParameter("@LoginID", strUserName),
+                    new SQLiteParameter("@ModifiedDate", strModifiedDate),
+                    new SQLiteParameter("@AssignmentID", strAssignmentID),
+                    new SQLiteParameter("@TransactionID", objTransaction.ID),
+                    new SQLiteParameter("@TinCanObject", objTransaction.Data));
             }
         }
 
@@ -1347,13 +1344,13 @@ namespace evranex.com.magic.model
         public void SetTinCanInfoForAssignment(string strUserName, string strAssignmentID, string strTinCanID, string strTinCanObject)
         {
             StringBuilder strUpdateQuery = new StringBuilder();
-            strUpdateQuery.Append("update assignmentdetails set TransactionID='[TransactionID]', TinCanObject='[TinCanObject]' where LoginID='[LoginID]' COLLATE NOCASE and AssignmentID='[AssignmentID]'");
-            strUpdateQuery.Replace("[LoginID]", strUserName);
-            strUpdateQuery.Replace("[TransactionID]", strTinCanID);
-            strUpdateQuery.Replace("[TinCanObject]", strTinCanObject);
-            strUpdateQuery.Replace("[AssignmentID]", strAssignmentID);
+            strUpdateQuery.Append("update assignmentdetails set TransactionID=@TransactionID, TinCanObject=@TinCanObject where LoginID=@LoginID COLLATE NOCASE and AssignmentID=@AssignmentID");
 
-            ExecuteCommand(strUpdateQuery.ToString());
+            ExecuteCommand(strUpdateQuery.ToString(), false,
+                new SQLiteParameter("@LoginID", strUserName),
+                new SQLiteParameter("@TransactionID", strTinCanID),
+                new SQLiteParameter("@TinCanObject", strTinCanObject),
+                new SQLiteParameter("@AssignmentID", strAssignmentID));
         }
 
         /// <summary>
@@ -1800,7 +1797,7 @@ namespace evranex.com.magic.model
             ExecuteCommand(strCommand, false);
         }
 
-        private void ExecuteCommand(string strCommand, bool bUseCommonConnection)
+        private void ExecuteCommand(string strCommand, bool bUseCommonConnection, params SQLiteParameter[] arrParameters)
         {
             if (Config.ReadOnlyMode)
             {
@@ -1826,6 +1823,7 @@ namespace evranex.com.magic.model
                     {
                         objTransaction = objDBConnection.BeginTransaction();
                         objCommand = new SQLiteCommand(strCommand, objDBConnection);
+                        objCommand.Parameters.AddRange(arrParameters);
                         objCommand.ExecuteNonQuery();
                         objTransaction.Commit();
                     }
@@ -1864,9 +1862,11 @@ namespace evranex.com.magic.model
                 return;
             }
 
-            SQLiteTransaction objTransaction = _objDBConnection.BeginTransaction();
-            objCommand.ExecuteNonQuery();
-            objTransaction.Commit();
+            using (SQLiteTransaction objTransaction = _objDBConnection.BeginTransaction())
+            {
+                objCommand.ExecuteNonQuery();
+                objTransaction.Commit();
+            }
         }
 
         private SQLiteConnection CreateDBConn()
