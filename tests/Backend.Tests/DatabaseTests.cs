@@ -37,14 +37,14 @@ namespace Backend.Tests
         static AssignmentDetailVO NewAssignment() => new AssignmentDetailVO
         {
             ID = "A1", ProductID = "7", Title = "Essay", Description = "Write", TeacherProfileImagePath = "t.png",
-            TinCanTransactionInfo = new TinCanTransaction { ID = "tx1", Data = "{}" },
+            TinCanTransactionInfo = new TinCanTransaction { ID = "tx1", Data = "{\"name\":\"Ann's essay\"}" },
             Response = new AssignmentResponseVO { Attachments = { new AssignmentAttachment { URL = "a.png", IsDirty = true }, new AssignmentAttachment { URL = "b.png", IsDirty = true } } }
         };
 
         static ProductData NewData(string strTransactionID, string strType) => new ProductData
         {
             TransactionID = strTransactionID, LoginID = "Ann", ProductID = "7", PageNum = "3", DataType = strType,
-            Data = strType + "1", CreatedData = "", LastModifiedDate = "", Action = "add", IsDirty = "false"
+            Data = strType + "'1", CreatedData = "", LastModifiedDate = "", Action = "add", IsDirty = "false"
         };
 
         static void AddResource(string strObjectID, string strActionType) =>
@@ -60,6 +60,8 @@ namespace Backend.Tests
             string strStored = objRow["Title"].ToString();
             Assert.NotEqual("Moby Dick", strStored);
             Assert.Equal("Moby Dick", TestHost.Securer.DecryptString(strStored));
+            Assert.Equal("Ann O'Hara", TestHost.Securer.DecryptString(objRow["Author"].ToString()));
+            Assert.Equal("1", objRow["Version"]);
         }
 
         [Fact]
@@ -72,11 +74,14 @@ namespace Backend.Tests
             p.Name = "Moby-Dick";
             Db.UpdateProductInfo(p, true, false);
             DataRow r = Single(Db.FetchProductInfo("7"));
-            Assert.Equal(new[] { "Moby-Dick", "True", "False" }, new[] { Dec(r, "Title"), Dec(r, "OptionalUpdate"), Dec(r, "ForceUpdate") });
+            Assert.Equal(new[] { "Moby-Dick", "True", "False", "Ann O'Hara" }, new[] { Dec(r, "Title"), Dec(r, "OptionalUpdate"), Dec(r, "ForceUpdate"), Dec(r, "Author") });
 
             p.Description = "Whale";
             p.ProductPath = "books/7";
+            p.Version = "2";
             Db.UpdateSecureProductMetaData(p);
+            r = Single(Db.FetchProductInfo("7"));
+            Assert.Equal(new[] { "Ann O'Hara", "2" }, new[] { Dec(r, "Author"), r["Version"].ToString() });
             p.Key = "k1";
             p.Version = "3";
             Db.UpdateProductEncryptionKey(p);
@@ -96,8 +101,8 @@ namespace Backend.Tests
         {
             TestHost.NewUserData();
             Db.InsertProductFilterInfo("('7','Genre','Fiction')");
-            Db.UpdateProductFilterInfo("7", new ProductFilters("Genre", "Poetry"));
-            Assert.Equal("Poetry", Single(Db.FetchProductFilterInfo("7"))["FilterRange"]);
+            Db.UpdateProductFilterInfo("7", new ProductFilters("Genre", "Children's Poetry"));
+            Assert.Equal("Children's Poetry", Single(Db.FetchProductFilterInfo("7"))["FilterRange"]);
         }
 
         [Fact]
@@ -156,13 +161,14 @@ namespace Backend.Tests
             ProductData n = NewData("T1", "note"), h = NewData("T2", "highlight");
             Db.InsertDataInProductsInfoTable(n);
             Db.InsertDataInProductsInfoTable(h);
-            n.Data = "note2";
+            Assert.Equal("note'1", Single(Db.FetchDataFromProductsInfoTable(n))["Product_Data"]);
+            n.Data = "Ann's note2";
             Db.UpdateDataInProductsInfoTable(n);
-            Assert.Equal("note2", Single(Db.FetchDataFromProductsInfoTable(n))["Product_Data"]);
+            Assert.Equal("Ann's note2", Single(Db.FetchDataFromProductsInfoTable(n))["Product_Data"]);
             Assert.Equal(2, Rows(Db.FetchDirtyData("Ann", "7")).Count);
 
             Db.UpdateDirtyData(new List<string> { "T1" });
-            Assert.Equal("highlight1", Single(Db.FetchDirtyData("Ann", "7"))["Product_Data"]);
+            Assert.Equal("highlight'1", Single(Db.FetchDirtyData("Ann", "7"))["Product_Data"]);
             Assert.Equal("T2", Single(Db.FetchDirtyDataOfAnnotation())["Transaction_ID"]);
 
             Db.DeleteAllSyncedDataForProduct("7", "ANN");
@@ -175,9 +181,10 @@ namespace Backend.Tests
         {
             TestHost.NewUserData();
             Db.InsertTincanTransaction(new TinCanTransaction { ID = "x1", Data = "{}", AdditionalInfo = "i" });
-            Db.InsertTincanTransaction(new TinCanTransaction { ID = "x2", Data = "{}", AdditionalInfo = "i" });
+            Db.InsertTincanTransaction(new TinCanTransaction { ID = "x2", Data = "{\"name\":\"Ann's book\"}", AdditionalInfo = "i" });
             Db.DeleteTinCanTransaction("x1");
-            Assert.Equal("x2", Single(Db.FetchAllAnalyticsData())["Transaction_ID"]);
+            DataRow r = Single(Db.FetchAllAnalyticsData());
+            Assert.Equal(new[] { "x2", "{\"name\":\"Ann's book\"}" }, new[] { r["Transaction_ID"], r["TinCanObject"] });
         }
 
         [Fact]
@@ -194,7 +201,10 @@ namespace Backend.Tests
             Db.UpdateAttachmentInfo("Ann", "A1", "a.png", "true");
             Assert.Equal(1, Db.GetDirtyAttachmentsCount("Ann", "A1"));
             Db.UpdateAssignmentStatus("Ann", "A1", "done");
-            Assert.Equal("done", Single(Db.FetchAssignmentInfo("Ann", "A1", true))["StatusValue"]);
+            DataRow r = Single(Db.FetchAssignmentInfo("Ann", "A1", true));
+            Assert.Equal(new[] { "done", "{\"name\":\"Ann's essay\"}" }, new[] { r["StatusValue"], r["TinCanObject"] });
+            Db.SetTinCanInfoForAssignment("ann", "A1", "tx2", "{\"name\":\"Ann's essay 2\"}");
+            Assert.Equal("A1", Single(Db.GetAssignmentAndUserID("tx2"))["AssignmentID"]);
 
             Db.DeleteAssignment("ann", objAssignment);
             Assert.Empty(Rows(Db.FetchAssignmentsInfo(null)));
@@ -324,6 +334,39 @@ namespace Backend.Tests
             AddResource("o3", "DELETE");
             Assert.True(Db.DeleteProductResource("u", "7", "o3", "note", false, false));
             Assert.Empty(Rows(Db.FetchProductResourceData("7", "u", "")));
+        }
+
+        [Fact]
+        public void ProductWithoutSecurer_KeepsQuotedSubjectOnUpdate()
+        {
+            TestHost.NewUserData();
+            Db.SetContentSecurer(null);
+            try
+            {
+                Product p = NewProduct("7", "Emma");
+                Db.Add(p);
+                p.Subject = "Children's books";
+                Db.UpdateProductInfo(p, false, false);
+                DataRow r = Single(Db.FetchProductInfo("7"));
+                Assert.Equal(new[] { "Children's books", "Ann O'Hara" }, new[] { r["Subject"], r["Author"] });
+            }
+            finally
+            {
+                Db.SetContentSecurer(TestHost.Securer);
+            }
+        }
+
+        [Fact]
+        public void FailedAssignmentInsert_LeavesLaterWritesCommitted()
+        {
+            TestHost.NewUserData();
+            AssignmentDetailVO objAssignment = NewAssignment();
+            objAssignment.Title = null;
+            Assert.ThrowsAny<Exception>(() => Db.InsertAssignmentDetails("Ann", objAssignment));
+            Db.InsertAssignmentDetails("Ann", NewAssignment());
+            Db.CloseAllConnections();
+            Db.OpenConnection();
+            Assert.Equal(1, Db.GetAssignmentsCount("Ann"));
         }
 
         [Fact]

@@ -352,6 +352,22 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ResumedDownloadOfAWholeFileReplacesThePart()
+        {
+            string strPath = Path.Combine(NewUserData(), "101.png");
+            File.WriteAllBytes(strPath, new byte[] { 1, 2, 3 });
+            DownloadFileAsyncExtended objDownload = new DownloadFileAsyncExtended();
+            long lTotal = 0;
+            objDownload.DownloadProgressChanged += (s, e) => lTotal = e.TotalBytesToReceive;
+            FileDownloadCompletedEventArgs e2 = WaitFor<FileDownloadCompletedEventArgs>(h => objDownload.DownloadCompleted += h, h => objDownload.DownloadCompleted -= h,
+                () => objDownload.DowloadFileAsync(Config.DomainURL + "thumbnails/101.png", strPath, null, true, false));
+            Assert.Null(e2.ErrorMessage);
+            byte[] bFile = File.ReadAllBytes(strPath);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, bFile.Take(4));
+            Assert.Equal(bFile.Length, lTotal);
+        }
+
+        [Fact]
         public void RestGetHandsOnTextOrEmptyOnFailure()
         {
             NewUserData();

@@ -257,9 +257,9 @@ namespace evranex.com.magic.model
         {
             if (objProductFilters != null)
             {
-                string strInsertQuery = "update ProductFilters set FilterRange = '" + objProductFilters.Range + "' where " +
-                    "ProductID = '" + strID + "' and FilterName = '" + objProductFilters.Name + "';";
-                ExecuteCommand(strInsertQuery, true);
+                string strInsertQuery = "update ProductFilters set FilterRange = @FilterRange where " +
+                    "ProductID = @ProductID and FilterName = @FilterName;";
+                ExecuteCommand(strInsertQuery, true, new SQLiteParameter("@FilterRange", objProductFilters.Range), new SQLiteParameter("@ProductID", strID), new SQLiteParameter("@FilterName", objProductFilters.Name));
                 strInsertQuery = string.Empty;
             }
         }
