@@ -779,10 +779,10 @@ namespace evranex.com.magic.model
                 SQLiteParameter[] arrParameters = new SQLiteParameter[objTransactionIDs.Count];
                 for (int iIndex = 0; iIndex < objTransactionIDs.Count; iIndex++)
                 {
-                    strFetchQuery.Append("Transaction_Id=@Transaction_Id");
-                    strFetchQuery.Append(iIndex);
-                    strFetchQuery.Append(" ");
                     arrParameters[iIndex] = new SQLiteParameter("@Transaction_Id" + iIndex, objTransactionIDs[iIndex]);
+                    strFetchQuery.Append("Transaction_Id=");
+                    strFetchQuery.Append(arrParameters[iIndex].ParameterName);
+                    strFetchQuery.Append(" ");
                     if (iIndex < objTransactionIDs.Count - 1)
                     {
                         strFetchQuery.Append(" or ");
