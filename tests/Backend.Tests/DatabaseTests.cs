@@ -38,7 +38,7 @@ namespace Backend.Tests
         {
             ID = "A1", ProductID = "7", Title = "Essay", Description = "Write", TeacherProfileImagePath = "t.png",
             TinCanTransactionInfo = new TinCanTransaction { ID = "tx1", Data = "{\"name\":\"Ann's essay\"}" },
-            Response = new AssignmentResponseVO { Attachments = { new AssignmentAttachment { URL = "a.png", IsDirty = true }, new AssignmentAttachment { URL = "b.png", IsDirty = true } } }
+            Response = new AssignmentResponseVO { Attachments = { new AssignmentAttachment { URL = "Ann's a.png", IsDirty = true }, new AssignmentAttachment { URL = "b.png", IsDirty = true } } }
         };
 
         static ProductData NewData(string strTransactionID, string strType) => new ProductData
@@ -48,7 +48,7 @@ namespace Backend.Tests
         };
 
         static void AddResource(string strObjectID, string strActionType) =>
-            Db.InsertProductResourcesData("u", "7", strObjectID, "t", "p1", "http://d", @"c:\r\" + strObjectID, "cs", strActionType, "note", "false");
+            Db.InsertProductResourcesData("u", "7", strObjectID, "t", "Ann's page", "http://d", @"c:\O'Brien\" + strObjectID, "cs", strActionType, "note", "false");
 
         [Fact]
         public void D1_CreatedDatabaseStoresProductWithEncryptedTitle()
@@ -198,11 +198,13 @@ namespace Backend.Tests
             Assert.Equal("t.png", Db.FetchTeacherProfileImagePath("A1"));
             Assert.Equal(2, Db.GetDirtyAttachmentsCount("Ann", "A1"));
 
-            Db.UpdateAttachmentInfo("Ann", "A1", "a.png", "true");
+            Db.UpdateAttachmentInfo("Ann", "A1", "Ann's a.png", "true");
             Assert.Equal(1, Db.GetDirtyAttachmentsCount("Ann", "A1"));
             Db.UpdateAssignmentStatus("Ann", "A1", "done");
             DataRow r = Single(Db.FetchAssignmentInfo("Ann", "A1", true));
             Assert.Equal(new[] { "done", "{\"name\":\"Ann's essay\"}" }, new[] { r["StatusValue"], r["TinCanObject"] });
+            Db.DeteleAttachment("Ann", "A1", "Ann's a.png");
+            Assert.Equal(new[] { "b.png" }, Col(Db.FetchAllAttachmentsDetails(), "AttachmentURL"));
             Db.SetTinCanInfoForAssignment("ann", "A1", "tx2", "{\"name\":\"Ann's essay 2\"}");
             Assert.Equal("A1", Single(Db.GetAssignmentAndUserID("tx2"))["AssignmentID"]);
 
@@ -225,16 +227,16 @@ namespace Backend.Tests
         {
             TestHost.NewUserData();
             AddResource("o1", "ADD");
-            Db.UpdateProductResource("u", "7", "o1", "p1", "note", "UPDATE");
-            Db.UpdateOnProductResourceUploaded("u", "7", "p1", "UPDATE", "note", "", "o1");
+            Db.UpdateProductResource("u", "7", "o1", "Ann's page", "note", "UPDATE");
+            Db.UpdateOnProductResourceUploaded("u", "7", "Ann's page", "UPDATE", "note", "", "o1");
             DataRow r = Single(Db.FetchProductResources("u", "7", "o1", "p1", "note"));
-            Assert.Equal(new[] { "c:/r/o1", "UPDATE", "true" }, new[] { r["fileLocalPath"], r["actionType"], r["isDirty"] });
+            Assert.Equal(new[] { "c:/O'Brien/o1", "UPDATE", "true" }, new[] { r["fileLocalPath"], r["actionType"], r["isDirty"] });
             Assert.Empty(Rows(Db.FetchProductResourceData("7", "u", "false")));
             Db.DeleteProductResources("u", "7");
             Assert.Empty(Rows(Db.FetchProductResourceData("7", "u", "")));
 
             foreach (string o in new[] { "o1", "o2" })
-                Db.InsertProductResourcesTeacherSubmissionData("u", "7", o, "h1", "t", "p1", "d", "l", "cs", "ADD", "audio", "draft", "false");
+                Db.InsertProductResourcesTeacherSubmissionData("u", "7", o, "h1", "t", "Ann's page", "d", "l", "cs", "ADD", "audio", "draft", "false");
             Db.UpdateResourceSubmitStatus("u", "7", "o1", "h1", "sent");
             Db.UpdateProductResourceTeacherSubmission("u", "7", "o1", "h1", "audio", "UPDATE");
             Db.UpdateOnProductResourceTeacherSubmissionUploaded("u", "7", "UPDATE", "audio", "l", "o1", "h1");

@@ -1178,12 +1178,11 @@ namespace evranex.com.magic.model
         public void InsertAttachmentData(string strUserName, string strAssignmentID, string strFileName, bool bIsDirty)
         {
             StringBuilder strInsertQuery = new StringBuilder();
-            strInsertQuery.Append("Insert into AttachmentDetails (AssignmentID, LoginID, AttachmentURL, isDirty) values ('[AssignmentID]', '[LoginID]', '[AttachmentURL]', '[isDirty]');");
+            strInsertQuery.Append("Insert into AttachmentDetails (AssignmentID, LoginID, AttachmentURL, isDirty) values ('[AssignmentID]', '[LoginID]', @AttachmentURL, '[isDirty]');");
             strInsertQuery.Replace("[AssignmentID]", strAssignmentID);
             strInsertQuery.Replace("[LoginID]", strUserName);
-            strInsertQuery.Replace("[AttachmentURL]", strFileName);
             strInsertQuery.Replace("[isDirty]", bIsDirty ? "false".ToLower() : "true".ToLower());
-            ExecuteCommand(strInsertQuery.ToString());
+            ExecuteCommand(strInsertQuery.ToString(), false, new SQLiteParameter("@AttachmentURL", strFileName));
         }
 
         /// <summary>
@@ -1255,13 +1254,12 @@ namespace evranex.com.magic.model
             strInsertQuery.Append("delete from AttachmentDetails where LoginID='[LoginID]' COLLATE NOCASE and AssignmentID='[AssignmentID]'");
             if (!string.IsNullOrEmpty(strFileName))
             {
-                strInsertQuery.Append(" and AttachmentURL='[AttachmentURL]'");
+                strInsertQuery.Append(" and AttachmentURL=@AttachmentURL");
             }
             strInsertQuery.Append(";");
             strInsertQuery.Replace("[LoginID]", strUserName);
-            strInsertQuery.Replace("[AttachmentURL]", strFileName);
             strInsertQuery.Replace("[AssignmentID]", strAssignmentID);
-            ExecuteCommand(strInsertQuery.ToString());
+            ExecuteCommand(strInsertQuery.ToString(), false, new SQLiteParameter("@AttachmentURL", strFileName));
         }
 
         /// <summary>
@@ -1301,12 +1299,11 @@ namespace evranex.com.magic.model
         public void UpdateAttachmentInfo(string strUserName, string strAssignmentID, string strAttachmentURL, string strIsDirty)
         {
             StringBuilder strInsertQuery = new StringBuilder();
-            strInsertQuery.Append("update AttachmentDetails set isDirty='[isDirty]' where LoginID='[LoginID]' and AssignmentID='[AssignmentID]' and AttachmentURL='[AttachmentURL]';");
+            strInsertQuery.Append("update AttachmentDetails set isDirty='[isDirty]' where LoginID='[LoginID]' and AssignmentID='[AssignmentID]' and AttachmentURL=@AttachmentURL;");
             strInsertQuery.Replace("[isDirty]", strIsDirty);
             strInsertQuery.Replace("[LoginID]", strUserName);
             strInsertQuery.Replace("[AssignmentID]", strAssignmentID);
-            strInsertQuery.Replace("[AttachmentURL]", strAttachmentURL);
-            ExecuteCommand(strInsertQuery.ToString());
+            ExecuteCommand(strInsertQuery.ToString(), false, new SQLiteParameter("@AttachmentURL", strAttachmentURL));
         }
 
         /// <summary>
@@ -1447,8 +1444,8 @@ namespace evranex.com.magic.model
         {
             try
             {
-                string strQuery = "insert into " + ANNOTATION_FILES_DATA_TEACHER_SUBMISSION + "(userID, productID, objectID, hotSpotID, transactionID, pageTitle, fileDownloadPath, fileLocalPath, fileChecksum, actionType, resourceType, resourceStatus, isDirty) values('" + strUserID + "', '" + strProductID + "', '" + strObjectID + "', '" + strHotSpotID + "', '" + strtransactionID + "', '" + strPageTitle + "', '" + strFileDownloadPath + "', '" + strFileLocalPath.Replace(@"\", @"/") + "', '" + strCheckSum + "', '" + strActionType + "', '" + strResourceType + "', '" + strStatus + "', '" + strIsDirty + "')";
-                ExecuteCommand(strQuery, true);
+                string strQuery = "insert into " + ANNOTATION_FILES_DATA_TEACHER_SUBMISSION + "(userID, productID, objectID, hotSpotID, transactionID, pageTitle, fileDownloadPath, fileLocalPath, fileChecksum, actionType, resourceType, resourceStatus, isDirty) values('" + strUserID + "', '" + strProductID + "', '" + strObjectID + "', '" + strHotSpotID + "', '" + strtransactionID + "', @PageTitle, '" + strFileDownloadPath + "', @FileLocalPath, '" + strCheckSum + "', '" + strActionType + "', '" + strResourceType + "', '" + strStatus + "', '" + strIsDirty + "')";
+                ExecuteCommand(strQuery, true, new SQLiteParameter("@PageTitle", strPageTitle), new SQLiteParameter("@FileLocalPath", strFileLocalPath.Replace(@"\", @"/")));
             }
             catch (Exception e)
             {
@@ -1463,8 +1460,8 @@ namespace evranex.com.magic.model
         {
             try
             {
-                string strQuery = "insert into " + ANNOTATION_FILES_DATA + " values('" + strUserID + "', '" + strProductID + "', '" + strObjectID + "', '" + strtransactionID + "', '" + strPageTitle + "', '" + strFileDownloadPath + "', '" + strFileLocalPath.Replace(@"\", @"/") + "', '" + strCheckSum + "', '" + strActionType + "', '" + strResourceType + "', '" + strIsDirty + "')";
-                ExecuteCommand(strQuery, true);
+                string strQuery = "insert into " + ANNOTATION_FILES_DATA + " values('" + strUserID + "', '" + strProductID + "', '" + strObjectID + "', '" + strtransactionID + "', @PageTitle, '" + strFileDownloadPath + "', @FileLocalPath, '" + strCheckSum + "', '" + strActionType + "', '" + strResourceType + "', '" + strIsDirty + "')";
+                ExecuteCommand(strQuery, true, new SQLiteParameter("@PageTitle", strPageTitle), new SQLiteParameter("@FileLocalPath", strFileLocalPath.Replace(@"\", @"/")));
             }
             catch (Exception e)
             {
@@ -1536,8 +1533,8 @@ namespace evranex.com.magic.model
 
         public void UpdateOnProductResourceUploaded(string strUserID, string strProductID, string strPageTitle, string strActionType, string strResourceType, string strFileLocalPath, string strObjectID)
         {
-            string strQuery = "update " + ANNOTATION_FILES_DATA + " set isDirty = 'true' where userID = '" + strUserID + "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = '" + strPageTitle + "' and actionType = '" + strActionType + "' and resourceType = '" + strResourceType + "'";
-            ExecuteCommand(strQuery, true);
+            string strQuery = "update " + ANNOTATION_FILES_DATA + " set isDirty = 'true' where userID = '" + strUserID + "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = @PageTitle and actionType = '" + strActionType + "' and resourceType = '" + strResourceType + "'";
+            ExecuteCommand(strQuery, true, new SQLiteParameter("@PageTitle", strPageTitle));
         }
 
         public void UpdateOnProductResourceTeacherSubmissionUploaded(string strUserID, string strProductID, string strActionType, string strResourceType, string strFileLocalPath, string strObjectID, string strHotSpotID)
@@ -1589,8 +1586,8 @@ namespace evranex.com.magic.model
             bool bIsDataSaved = false;
             try
             {
-                string strQuery = "update " + ANNOTATION_FILES_DATA + " set isDirty = 'false', actionType = '" + strActionType + "' where userID = '" + strUserID + "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = '" + strPageTitle + "' and resourceType = '" + strResourceType + "'";
-                ExecuteCommand(strQuery, true);
+                string strQuery = "update " + ANNOTATION_FILES_DATA + " set isDirty = 'false', actionType = '" + strActionType + "' where userID = '" + strUserID + "' and productID = '" + strProductID + "' and objectID = '" + strObjectID + "' and pageTitle = @PageTitle and resourceType = '" + strResourceType + "'";
+                ExecuteCommand(strQuery, true, new SQLiteParameter("@PageTitle", strPageTitle));
                 bIsDataSaved = true;
             }
             catch (Exception e)
