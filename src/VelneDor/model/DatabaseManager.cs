@@ -1178,11 +1178,12 @@ namespace evranex.com.magic.model
         public void InsertAttachmentData(string strUserName, string strAssignmentID, string strFileName, bool bIsDirty)
         {
             StringBuilder strInsertQuery = new StringBuilder();
-            strInsertQuery.Append("Insert into AttachmentDetails (AssignmentID, LoginID, AttachmentURL, isDirty) values ('[AssignmentID]', '[LoginID]', @AttachmentURL, '[isDirty]');");
-            strInsertQuery.Replace("[AssignmentID]", strAssignmentID);
-            strInsertQuery.Replace("[LoginID]", strUserName);
-            strInsertQuery.Replace("[isDirty]", bIsDirty ? "false".ToLower() : "true".ToLower());
-            ExecuteCommand(strInsertQuery.ToString(), false, new SQLiteParameter("@AttachmentURL", strFileName));
+            strInsertQuery.Append("Insert into AttachmentDetails (AssignmentID, LoginID, AttachmentURL, isDirty) values (@AssignmentID, @LoginID, @AttachmentURL, @isDirty);");
+            ExecuteCommand(strInsertQuery.ToString(), false,
+                new SQLiteParameter("@AssignmentID", strAssignmentID),
+                new SQLiteParameter("@LoginID", strUserName),
+                new SQLiteParameter("@AttachmentURL", strFileName),
+                new SQLiteParameter("@isDirty", bIsDirty ? "false".ToLower() : "true".ToLower()));
         }
 
         /// <summary>
@@ -1251,15 +1252,16 @@ namespace evranex.com.magic.model
         public void DeteleAttachment(string strUserName, string strAssignmentID, string strFileName)
         {
             StringBuilder strInsertQuery = new StringBuilder();
-            strInsertQuery.Append("delete from AttachmentDetails where LoginID='[LoginID]' COLLATE NOCASE and AssignmentID='[AssignmentID]'");
+            strInsertQuery.Append("delete from AttachmentDetails where LoginID=@LoginID COLLATE NOCASE and AssignmentID=@AssignmentID");
             if (!string.IsNullOrEmpty(strFileName))
             {
                 strInsertQuery.Append(" and AttachmentURL=@AttachmentURL");
             }
             strInsertQuery.Append(";");
-            strInsertQuery.Replace("[LoginID]", strUserName);
-            strInsertQuery.Replace("[AssignmentID]", strAssignmentID);
-            ExecuteCommand(strInsertQuery.ToString(), false, new SQLiteParameter("@AttachmentURL", strFileName));
+            ExecuteCommand(strInsertQuery.ToString(), false,
+                new SQLiteParameter("@LoginID", strUserName),
+                new SQLiteParameter("@AttachmentURL", strFileName),
+                new SQLiteParameter("@AssignmentID", strAssignmentID));
         }
 
         /// <summary>
@@ -1299,11 +1301,12 @@ namespace evranex.com.magic.model
         public void UpdateAttachmentInfo(string strUserName, string strAssignmentID, string strAttachmentURL, string strIsDirty)
         {
             StringBuilder strInsertQuery = new StringBuilder();
-            strInsertQuery.Append("update AttachmentDetails set isDirty='[isDirty]' where LoginID='[LoginID]' and AssignmentID='[AssignmentID]' and AttachmentURL=@AttachmentURL;");
-            strInsertQuery.Replace("[isDirty]", strIsDirty);
-            strInsertQuery.Replace("[LoginID]", strUserName);
-            strInsertQuery.Replace("[AssignmentID]", strAssignmentID);
-            ExecuteCommand(strInsertQuery.ToString(), false, new SQLiteParameter("@AttachmentURL", strAttachmentURL));
+            strInsertQuery.Append("update AttachmentDetails set isDirty=@isDirty where LoginID=@LoginID and AssignmentID=@AssignmentID and AttachmentURL=@AttachmentURL;");
+            ExecuteCommand(strInsertQuery.ToString(), false,
+                new SQLiteParameter("@isDirty", strIsDirty),
+                new SQLiteParameter("@LoginID", strUserName),
+                new SQLiteParameter("@AssignmentID", strAssignmentID),
+                new SQLiteParameter("@AttachmentURL", strAttachmentURL));
         }
 
         /// <summary>
