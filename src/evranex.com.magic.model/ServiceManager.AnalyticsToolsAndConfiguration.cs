@@ -12,7 +12,7 @@ namespace evranex.com.magic.model
         {
             try
             {
-                GetResponseFromRESTServices(strURL, OnResponseReceived(BookReadStatusHandler));
+                GetResponseFromRESTServices(strURL, OnResponseReceived(analyticsBookReadStatusHandler));
             }
             catch (Exception e)
             {
@@ -23,7 +23,7 @@ namespace evranex.com.magic.model
         {
             try
             {
-                GetResponseFromRESTServices(strURL, OnResponseReceived(DetailsHandler));
+                GetResponseFromRESTServices(strURL, OnResponseReceived(analyticsDetailsHandler));
             }
             catch (Exception e)
             {

@@ -50,7 +50,7 @@ namespace evranex.com.magic.model
                 {
                     string url = Config.GetWhiteListURL.Replace("[TOKEN]", strToken).Replace("[TENANTVERSION]", tenantVersion).Replace("[SCHOOLVERSION]", schoolVersion);
 
-                    this.GetResponseFromRESTServices(url, OnGetWhiteListURlResponseReceived());
+                    this.GetResponseFromRESTServices(url, OnGetWhiteListURLResponseReceived());
                 }
             }
             catch (Exception e)
@@ -59,7 +59,7 @@ namespace evranex.com.magic.model
             }
         }
 
-        private Action<dynamic> OnGetWhiteListURlResponseReceived()
+        private Action<dynamic> OnGetWhiteListURLResponseReceived()
         {
             return dynObj => OnGetWhiteListResponse(dynObj);
         }

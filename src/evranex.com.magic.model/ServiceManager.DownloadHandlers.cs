@@ -39,7 +39,7 @@ namespace evranex.com.magic.model {
                     _objWebClients.Remove(objWebClient);
                 }
 
-                foreach (KeyValuePair<string, Product> objThumb in _objList) {
+                foreach (KeyValuePair<string, Product> objThumb in _lstProducts) {
                     if (objThumb.Key == param.ExtraInfo) {
                         objProductInfo = objThumb;
                         break;
@@ -116,10 +116,10 @@ namespace evranex.com.magic.model {
                     _objWebClients.Remove(objWebClient);
                 }
 
-                foreach (KeyValuePair<string, Product> objThumb in _lstThumbailUpdate) {
+                foreach (KeyValuePair<string, Product> objThumb in _lstThumbnailUpdate) {
                     if (objThumb.Key == param.ExtraInfo) {
                         objProductInfo = objThumb;
-                        _lstThumbailUpdate.Remove(objProductInfo);
+                        _lstThumbnailUpdate.Remove(objProductInfo);
                         break;
                     }
                 }
@@ -191,10 +191,10 @@ namespace evranex.com.magic.model {
         void OnProductThumbnailsDownload() {
             ++_iTotalDownloadedThumbnails;
             if (utils.Network.IsAvailable) {
-                if (_iTotalDownloadedThumbnails == _iTotalThumbnailsToDownload && _iTotalDownloadedThumbnails < _objList.Count) {
+                if (_iTotalDownloadedThumbnails == _iTotalThumbnailsToDownload && _iTotalDownloadedThumbnails < _lstProducts.Count) {
                     DownloadProductsInPackets();
                 }
-                else if (_iTotalDownloadedThumbnails == _objList.Count) {
+                else if (_iTotalDownloadedThumbnails == _lstProducts.Count) {
                     ClearLists();
                     OnThumbnailsDownloadComplete();
                 }
@@ -216,7 +216,7 @@ namespace evranex.com.magic.model {
         }
 
         void OnProductDataRetrieved(Product objProject) {
-            EventHandler<ProductAddedEventArgs> handler = ProductAdded2;
+            EventHandler<ProductAddedEventArgs> handler = productAddedHandler;
             if (handler != null) {
                 ProductAddedEventArgs e = new ProductAddedEventArgs() {
                     Data = objProject
@@ -234,7 +234,7 @@ namespace evranex.com.magic.model {
 
         void OnProfileImageDownloadComplete() {
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => {
-                EventHandler handler = ProfileImageDownloaded;
+                EventHandler handler = profileImageDownloadCompleteHandler;
                 if (handler != null) {
                     handler(this, new EventArgs());
                 }

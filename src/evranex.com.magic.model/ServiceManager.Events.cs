@@ -24,14 +24,14 @@ namespace evranex.com.magic.model
 
         private Dictionary<string, MyResource> myResourcesDict = new Dictionary<string, MyResource>();
 
-        private EventHandler<ProductAddedEventArgs> ProductAdded2;
-        private EventHandler<ProductInfoReceivedEventArgs> ProductInfoReceived;
+        private EventHandler<ProductAddedEventArgs> productAddedHandler;
+        private EventHandler<ProductInfoReceivedEventArgs> productsInfoReceivedHandler;
         private EventHandler<RestServiceResponseEventArgs> getTokenResponseHandler;
         private EventHandler<RestServiceResponseEventArgs> garletixGetTokenResponseHandler;
         private EventHandler<RestServiceResponseEventArgs> notificationReadStatusHandler;
         private EventHandler<RestServiceResponseEventArgs> learnerProductsHandler;
         private EventHandler<RestServiceResponseEventArgs> notificationsHandler;
-        private EventHandler<RestServiceResponseEventArgs> genericResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> updateProductDataHandler;
         private EventHandler<RestServiceResponseEventArgs> productDataSyncHandler;
         private EventHandler<RestServiceResponseEventArgs> fetchProfileImageResponseHandler;
         private EventHandler<RestServiceResponseEventArgs> masterKeyHandler;
@@ -39,35 +39,35 @@ namespace evranex.com.magic.model
         private EventHandler<RestServiceResponseEventArgs> firstCheckResponseHandler;
         private EventHandler<RestServiceResponseEventArgs> companyCheckResponseHandler;
         private EventHandler synchronizeCompleteHandler;
-        private EventHandler ProfileImageDownloaded;
-        private EventHandler SynchronizeCompleted;
+        private EventHandler profileImageDownloadCompleteHandler;
+        private EventHandler deleteExpiredProductsHandler;
         private EventHandler savePersistentLogInDataHandler;
         private EventHandler<LogOutEventArgs> logOutHandler;
-        private EventHandler LogInHidden;
+        private EventHandler hideLogInScreenHandler;
         private EventHandler<RestServiceResponseEventArgs> assessmentAssignmentCountHandler;
         private EventHandler<RestServiceResponseEventArgs> forgetPasswordHandler;
         private EventHandler<RestServiceResponseEventArgs> productResourcesHandler;
         private EventHandler<RestServiceResponseEventArgs> productResourcesSubmitToTeacherHandler;
         private EventHandler<RestServiceResponseEventArgs> deleteProductResourceHandler;
         private EventHandler<RestServiceResponseEventArgs> filterInfoFetchedHandler;
-        private EventHandler<RestServiceResponseEventArgs> reservedResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> validateTokenHandler;
         private EventHandler<RestServiceResponseEventArgs> externalLinkHandler;
-        private EventHandler<RestServiceResponseEventArgs> BookReadStatusHandler;
-        private EventHandler<RestServiceResponseEventArgs> DetailsHandler;
-        private EventHandler<RestServiceResponseEventArgs> quaternaryResponseHandler;
-        private EventHandler<RestServiceResponseEventArgs> quinaryResponseHandler;
+        private EventHandler<RestServiceResponseEventArgs> analyticsBookReadStatusHandler;
+        private EventHandler<RestServiceResponseEventArgs> analyticsDetailsHandler;
+        private EventHandler<RestServiceResponseEventArgs> tenantDomainConfigInfoHandler;
+        private EventHandler<RestServiceResponseEventArgs> tenantModuleConfigInfoHandler;
         private EventHandler contentThemeDownloadHandler;
 
 
         public event EventHandler<ProductAddedEventArgs> ProductAdded
         {
-            add { ProductAdded2 += value; }
-            remove { ProductAdded2 -= value; }
+            add { productAddedHandler += value; }
+            remove { productAddedHandler -= value; }
         }
         public event EventHandler<ProductInfoReceivedEventArgs> ProductsInfoReceived
         {
-            add { ProductInfoReceived += value; }
-            remove { ProductInfoReceived -= value; }
+            add { productsInfoReceivedHandler += value; }
+            remove { productsInfoReceivedHandler -= value; }
         }
         public event EventHandler<RestServiceResponseEventArgs> OnGetTokenResponseReceived
         {
@@ -96,8 +96,8 @@ namespace evranex.com.magic.model
         }
         public event EventHandler<RestServiceResponseEventArgs> UpdateProductDataResponseRecieved
         {
-            add { genericResponseHandler += value; }
-            remove { genericResponseHandler -= value; }
+            add { updateProductDataHandler += value; }
+            remove { updateProductDataHandler -= value; }
         }
         public event EventHandler<RestServiceResponseEventArgs> SyncProductDataWithServerResponseRecieved
         {
@@ -137,13 +137,13 @@ namespace evranex.com.magic.model
         }
         public event EventHandler ProfileImageDownloadComplete
         {
-            add { ProfileImageDownloaded += value; }
-            remove { ProfileImageDownloaded -= value; }
+            add { profileImageDownloadCompleteHandler += value; }
+            remove { profileImageDownloadCompleteHandler -= value; }
         }
         public event EventHandler DeleteExpiredProducts
         {
-            add { SynchronizeCompleted += value; }
-            remove { SynchronizeCompleted -= value; }
+            add { deleteExpiredProductsHandler += value; }
+            remove { deleteExpiredProductsHandler -= value; }
         }
         public event EventHandler SavePersistentLogInData
         {
@@ -158,8 +158,8 @@ namespace evranex.com.magic.model
 
         public event EventHandler HideLogInScreenEvent
         {
-            add { LogInHidden += value; }
-            remove { LogInHidden -= value; }
+            add { hideLogInScreenHandler += value; }
+            remove { hideLogInScreenHandler -= value; }
         }
     }
 }

@@ -51,7 +51,7 @@ namespace evranex.com.magic.model
                         }
 
                         myResourcesDict = myResources.ToDictionary(res => res.productId);
-                        AddMyResoucreInProductActivationList();
+                        AddMyResourceInProductActivationList();
                     }
                 }
             }

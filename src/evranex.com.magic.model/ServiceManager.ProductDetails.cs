@@ -29,7 +29,7 @@ namespace evranex.com.magic.model
                                     {
                                         Product productObj = ConvertJsonToProduct(obj, false);
                                         if (productObj != null)
-                                            _objList.Add(new KeyValuePair<string, Product>(productObj.ID, productObj));
+                                            _lstProducts.Add(new KeyValuePair<string, Product>(productObj.ID, productObj));
                                     }
                                     catch (Exception ex1)
                                     {
@@ -48,14 +48,14 @@ namespace evranex.com.magic.model
                                 {
                                     foreach (dynamic data in myResourcesDict)
                                     {
-                                        if (_objList.Count > 0)
+                                        if (_lstProducts.Count > 0)
                                         {
-                                            if (!_objList.Any(p => p.Key == data.Value.productId))
+                                            if (!_lstProducts.Any(p => p.Key == data.Value.productId))
                                             {
                                                 Product productFromMyResource = ConvertJsonMyResourcesToProduct(data.Value, false);
                                                 if (productFromMyResource != null)
                                                 {
-                                                    _objList.Add(new KeyValuePair<string, Product>(productFromMyResource.ID, productFromMyResource));
+                                                    _lstProducts.Add(new KeyValuePair<string, Product>(productFromMyResource.ID, productFromMyResource));
                                                 }
                                             }
                                         }
@@ -67,11 +67,11 @@ namespace evranex.com.magic.model
                                 HandleException.ExceptionLogging(Config.LogFile, "GetJSONfromService()MyResource product adding in objList. " + ex2.Message, ex2.StackTrace, Config.WriteLog);
                             }
 
-                            if (_objList.Count > 0 && bProcessJSON == true)
+                            if (_lstProducts.Count > 0 && bProcessJSON == true)
                             {
                                 OnJSONReceived(false);
                             }
-                            else if (_objList.Count > 0 && bProcessJSON == false)
+                            else if (_lstProducts.Count > 0 && bProcessJSON == false)
                             {
                                 ProcessProductIDs(strAllIDs, strUserName, iIndex); //Recursive Call
                             }
@@ -120,7 +120,7 @@ namespace evranex.com.magic.model
             string[] allIDs = idsToGetProcessed.Split(',');
 
             if (iStartIndex == 0)
-                _objList.Clear();
+                _lstProducts.Clear();
 
             if (allIDs.Length <= Config.ProductMetadataChunkSize)
             {

@@ -145,7 +145,7 @@ namespace evranex.com.magic.model
             {
                 List<KeyValuePair<string, Product>> NewProducts = new List<KeyValuePair<string, Product>>();
 
-                foreach (KeyValuePair<string, Product> objProduct in _objList)
+                foreach (KeyValuePair<string, Product> objProduct in _lstProducts)
                 {
                     NewProducts.Add(objProduct);
                 }
@@ -210,22 +210,22 @@ namespace evranex.com.magic.model
 
                                 AddUpdatedProduct(objInfo.Key, objInfo.Value.ReaderThemeVersion, objInfo.Value.ThumbnailVersion.ToString());
 
-                                _objList.Remove(objInfo);
+                                _lstProducts.Remove(objInfo);
                             }
                         }
                     }
                 }
-                if (_objList.Count > 0)
+                if (_lstProducts.Count > 0)
                 {
-                    _iTotalThumbnailsToDownload = _objList.Count;
+                    _iTotalThumbnailsToDownload = _lstProducts.Count;
                     _iTotalDownloadedThumbnails = 0;
 
-                    if (ProductInfoReceived != null)
+                    if (productsInfoReceivedHandler != null)
                     {
                         ProductInfoReceivedEventArgs objArgs = new ProductInfoReceivedEventArgs();
                         objArgs.ProductsCount = _iTotalThumbnailsToDownload;
 
-                        ProductInfoReceived(this, objArgs);
+                        productsInfoReceivedHandler(this, objArgs);
                     }
 
                     _thrdStartDownload = new Thread(StartDownload);
@@ -249,9 +249,9 @@ namespace evranex.com.magic.model
 
             try
             {
-                if (SynchronizeCompleted != null)
+                if (deleteExpiredProductsHandler != null)
                 {
-                    SynchronizeCompleted(this, new EventArgs());
+                    deleteExpiredProductsHandler(this, new EventArgs());
                 }
             }
             catch(Exception ex)
@@ -377,7 +377,7 @@ namespace evranex.com.magic.model
                     {
 
                         KeyValuePair<string, Product> objProductInfo1 = new KeyValuePair<string, Product>(objProduct.ID, objProduct);
-                        _lstThumbailUpdate.Add(objProductInfo1);
+                        _lstThumbnailUpdate.Add(objProductInfo1);
                         ProcessThumbnailUpdate(objProductInfo1.Value);
                     }
                     
@@ -411,20 +411,20 @@ namespace evranex.com.magic.model
 
         private void ProcessThumbnailUpdate(Product objProduct)
         {
-            for (int i = 0; i < _objList.Count; i++)
+            for (int i = 0; i < _lstProducts.Count; i++)
             {
-                KeyValuePair<string, Product> currentProduct = _objList[i];
+                KeyValuePair<string, Product> currentProduct = _lstProducts[i];
                 if (currentProduct.Key == objProduct.ID)
                 {
-                    currentProduct = _objList[i];
+                    currentProduct = _lstProducts[i];
                     currentProduct.Value.DownloadedPercentage = objProduct.DownloadedPercentage;
-                    KeyValuePair<string, Product> currentProduct1 = _objList[i];
+                    KeyValuePair<string, Product> currentProduct1 = _lstProducts[i];
                     currentProduct1.Value.DownloadedSize = objProduct.DownloadedSize;
-                    KeyValuePair<string, Product> currentProduct2 = _objList[i];
+                    KeyValuePair<string, Product> currentProduct2 = _lstProducts[i];
                     currentProduct2.Value.IsArchivable = objProduct.IsArchivable;
-                    KeyValuePair<string, Product> currentProduct3 = _objList[i];
+                    KeyValuePair<string, Product> currentProduct3 = _lstProducts[i];
                     currentProduct3.Value.IsDownloaded = objProduct.IsDownloaded;
-                    _objList[i].Value.IsProductExtracted = objProduct.IsProductExtracted;
+                    _lstProducts[i].Value.IsProductExtracted = objProduct.IsProductExtracted;
                     break;
                 }
             }
@@ -444,7 +444,7 @@ namespace evranex.com.magic.model
                 catch (Exception)
                 {
                     KeyValuePair<string, Product> objProductInfo = new KeyValuePair<string, Product>(objProduct.ID, objProduct);
-                    _lstThumbailUpdate.Remove(objProductInfo);
+                    _lstThumbnailUpdate.Remove(objProductInfo);
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                         this.OnProductDataRetrieved(objProductInfo.Value)));
                     return;
@@ -523,9 +523,9 @@ namespace evranex.com.magic.model
         {
             if (!Syncing)
             {
-                if (LogInHidden != null)
+                if (hideLogInScreenHandler != null)
                 {
-                    LogInHidden(this, new EventArgs());
+                    hideLogInScreenHandler(this, new EventArgs());
                 }
             }
 

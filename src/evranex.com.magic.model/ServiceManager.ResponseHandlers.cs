@@ -221,7 +221,7 @@ namespace evranex.com.magic.model
         /// Function used in scanario of getting data from getProductsForUserJSON.json (manual SignIn mechanism)
         /// - to include my res ids in product activation list
         /// </summary>
-        private void AddMyResoucreInProductActivationList()
+        private void AddMyResourceInProductActivationList()
         {
             if (myResourcesDict != null && myResourcesDict.Count > 0)
             {
@@ -359,7 +359,7 @@ namespace evranex.com.magic.model
                                 "services/configuration/getDeviceConfigInfo.json?deviceType=" + Config.DeviceType + "&companyName=" + strCompanyName;
             }
 
-            GetResponseFromRESTServices(strServiceURL, OnResponseReceived(quaternaryResponseHandler));
+            GetResponseFromRESTServices(strServiceURL, OnResponseReceived(tenantDomainConfigInfoHandler));
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace evranex.com.magic.model
         {
             GetResponseFromRESTServices(
                 Config.TenantConfigURL.Replace("[APP_ID]", Config.AppID),
-                OnResponseReceived(quinaryResponseHandler));
+                OnResponseReceived(tenantModuleConfigInfoHandler));
         }
         
         #endregion

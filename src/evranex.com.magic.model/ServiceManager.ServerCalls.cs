@@ -116,7 +116,7 @@ namespace evranex.com.magic.model
         {
             try
             {
-                GetResponseFromRESTServices(Config.ValidateTokenURL.Replace("[TOKEN]", strToken), OnResponseReceived(reservedResponseHandler));
+                GetResponseFromRESTServices(Config.ValidateTokenURL.Replace("[TOKEN]", strToken), OnResponseReceived(validateTokenHandler));
             }
             catch (Exception ex)
             {
@@ -335,7 +335,7 @@ namespace evranex.com.magic.model
                         OnCompleteHandler.DynamicInvoke();
                     return;
                 }
-                GetResponseFromRESTServicesWithPostData(Config.AnnotationSyncURL, strData, OnResponseReceived(genericResponseHandler, OnCompleteHandler));
+                GetResponseFromRESTServicesWithPostData(Config.AnnotationSyncURL, strData, OnResponseReceived(updateProductDataHandler, OnCompleteHandler));
             }
             catch (Exception ex)
             {

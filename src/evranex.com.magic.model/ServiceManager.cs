@@ -22,8 +22,8 @@ namespace evranex.com.magic.model
     public partial class ServiceManager
     {
         private string _strSysDate = string.Empty;
-        private List<KeyValuePair<string, Product>> _objList = new List<KeyValuePair<string, Product>>();
-        private List<KeyValuePair<string, Product>> _lstThumbailUpdate = new List<KeyValuePair<string, Product>>();
+        private List<KeyValuePair<string, Product>> _lstProducts = new List<KeyValuePair<string, Product>>();
+        private List<KeyValuePair<string, Product>> _lstThumbnailUpdate = new List<KeyValuePair<string, Product>>();
         private List<DownloadFileAsyncExtended> _objWebClients = new List<DownloadFileAsyncExtended>();
 
 #region EVENTS
@@ -66,8 +66,8 @@ namespace evranex.com.magic.model
 
         public event EventHandler<RestServiceResponseEventArgs> OnValidateTokenResponseReceived
         {
-            add { reservedResponseHandler += value; }
-            remove { reservedResponseHandler -= value; }
+            add { validateTokenHandler += value; }
+            remove { validateTokenHandler -= value; }
         }
 
         public event EventHandler<RestServiceResponseEventArgs> OnExternalLinkResponseReceived
@@ -78,27 +78,27 @@ namespace evranex.com.magic.model
 
         public event EventHandler<RestServiceResponseEventArgs> OnAnalyticsBookReadStatusReceived
         {
-            add { BookReadStatusHandler += value; }
-            remove { BookReadStatusHandler -= value; }
+            add { analyticsBookReadStatusHandler += value; }
+            remove { analyticsBookReadStatusHandler -= value; }
         }
 
         public event EventHandler<RestServiceResponseEventArgs> OnAnalyticsDetailsReceived
         {
-            add { DetailsHandler += value; }
-            remove { DetailsHandler -= value; }
+            add { analyticsDetailsHandler += value; }
+            remove { analyticsDetailsHandler -= value; }
         }
 
 
         public event EventHandler<RestServiceResponseEventArgs> OnTenantDomainConfigInfoReceived
         {
-            add { quaternaryResponseHandler += value; }
-            remove { quaternaryResponseHandler -= value; }
+            add { tenantDomainConfigInfoHandler += value; }
+            remove { tenantDomainConfigInfoHandler -= value; }
         }
 
         public event EventHandler<RestServiceResponseEventArgs> OnTenantModuleConfigInfoReceived
         {
-            add { quinaryResponseHandler += value; }
-            remove { quinaryResponseHandler -= value; }
+            add { tenantModuleConfigInfoHandler += value; }
+            remove { tenantModuleConfigInfoHandler -= value; }
         }
         public event EventHandler CheckForContentThemeDownload
         {
@@ -327,15 +327,15 @@ namespace evranex.com.magic.model
         /// </summary>
         private void StartDownload()
         {
-            if (_objList.Count > Config.ImageDownloadPacketSize)
+            if (_lstProducts.Count > Config.ImageDownloadPacketSize)
             {
                 DownloadProductsInPackets();
             }
             else
             {
-                for (int iCount = 0; iCount < _objList.Count; iCount++)
+                for (int iCount = 0; iCount < _lstProducts.Count; iCount++)
                 {
-                    DownloadGridThumbnailImage(_objList[iCount].Key);
+                    DownloadGridThumbnailImage(_lstProducts[iCount].Key);
                 }
             }
         }
@@ -346,7 +346,7 @@ namespace evranex.com.magic.model
         private void SendSynchronizeCompleteEvent()
         {
             // Important don't move below two lines to top.
-            if (_lstThumbailUpdate.Count > 0)
+            if (_lstThumbnailUpdate.Count > 0)
             {
                 return;
             }
@@ -366,9 +366,9 @@ namespace evranex.com.magic.model
             try
             {
                 _iTotalThumbnailsToDownload = _iTotalDownloadedThumbnails + 1;
-                if (_iTotalThumbnailsToDownload <= _objList.Count)
+                if (_iTotalThumbnailsToDownload <= _lstProducts.Count)
                 {
-                    DownloadGridThumbnailImage(_objList[_iTotalThumbnailsToDownload - 1].Key);
+                    DownloadGridThumbnailImage(_lstProducts[_iTotalThumbnailsToDownload - 1].Key);
                 }
                 else
                 {
@@ -399,7 +399,7 @@ namespace evranex.com.magic.model
                     string strfile = Config.GridThumbnailPath.Replace("\\ThumbNails\\", "\\ThumbNails");
                     if (CommonUtil.createDirectory(strfile))
                     {
-                        KeyValuePair<string, Product> objthumbnailproduct = _objList.Find(objKV => objKV.Key == strProductID);
+                        KeyValuePair<string, Product> objthumbnailproduct = _lstProducts.Find(objKV => objKV.Key == strProductID);
                         if (objthumbnailproduct.Value != null)
                         {
                             strThumbnailpath = objthumbnailproduct.Value.GridImagePath;
