@@ -132,7 +132,7 @@ namespace evranex.com.magic.backgroundTasks {
 
             // Inject the Policy Check for SSL Authentication call
             ServicePointManager.ServerCertificateValidationCallback =
-                    new RemoteCertificateValidationCallback(this.AcceptAllCertifications);
+                    new RemoteCertificateValidationCallback(this.ValidateServerCertificate);
 
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(_objData.URL);
@@ -194,7 +194,7 @@ namespace evranex.com.magic.backgroundTasks {
 
             // Inject the Policy Check for SSL Authentication call
             ServicePointManager.ServerCertificateValidationCallback =
-                    new RemoteCertificateValidationCallback(this.AcceptAllCertifications);
+                    new RemoteCertificateValidationCallback(this.ValidateServerCertificate);
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(_objData.URL);
             request.Timeout = TIMEOUT;
@@ -210,11 +210,11 @@ namespace evranex.com.magic.backgroundTasks {
             WebResponse webResponse = request.GetResponse();
 
             StreamReader streamContentReader = new StreamReader(webResponse.GetResponseStream());
-            string reponseBody = streamContentReader.ReadToEnd();
+            string responseBody = streamContentReader.ReadToEnd();
             webResponse.Close();
 
             // Convert JSON to dynamic object
-            _dynObj = JsonConvert.DeserializeObject(reponseBody);
+            _dynObj = JsonConvert.DeserializeObject(responseBody);
         }
 
         /**
@@ -229,7 +229,7 @@ namespace evranex.com.magic.backgroundTasks {
          * return :
          *    bool. true or false.
          */
-        private bool AcceptAllCertifications(object sender, X509Certificate certification, X509Chain chain, SslPolicyErrors sslPolicyErrors) {
+        private bool ValidateServerCertificate(object sender, X509Certificate certification, X509Chain chain, SslPolicyErrors sslPolicyErrors) {
             // true - allow the service call only when the certificate is valid.
 
             return sslPolicyErrors == SslPolicyErrors.None;

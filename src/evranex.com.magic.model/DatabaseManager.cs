@@ -2236,7 +2236,7 @@ namespace evranex.com.magic.model
             }
         }
 
-        private static void AddColumn(string strTale, string strColumn, string strType, string strDefaultValue, string strDbPath)
+        private static void AddColumn(string strTable, string strColumn, string strType, string strDefaultValue, string strDbPath)
         {
             try
             {
@@ -2245,17 +2245,17 @@ namespace evranex.com.magic.model
                 SQLiteCommand command = sqlConnection.CreateCommand();
                 if (string.IsNullOrEmpty(strDefaultValue))
                 {
-                    command.CommandText = "alter table " + strTale + " add column " + strColumn + " " + strType;
+                    command.CommandText = "alter table " + strTable + " add column " + strColumn + " " + strType;
                 }
                 else
                 {
                     if (strType.Trim().Equals("TEXT"))
                     {
-                        command.CommandText = "alter table " + strTale + " add column " + strColumn + " " + strType + " default '" + strDefaultValue + "'";
+                        command.CommandText = "alter table " + strTable + " add column " + strColumn + " " + strType + " default '" + strDefaultValue + "'";
                     }
                     else
                     {
-                        command.CommandText = "alter table " + strTale + " add column " + strColumn + " " + strType + " default " + strDefaultValue;
+                        command.CommandText = "alter table " + strTable + " add column " + strColumn + " " + strType + " default " + strDefaultValue;
                     }
                 }
                 HandleException.ExceptionLogging(Config.LogFile, "DatabaseManager :: UpgradeDatabase() appupgrade", "2", Config.WriteLog);
@@ -2268,14 +2268,14 @@ namespace evranex.com.magic.model
             }
         }
 
-        private static void AddColumns(string strTale, string[] strColumns, string[] strTypes, string[] strDefaultValue, string strDbPath)
+        private static void AddColumns(string strTable, string[] strColumns, string[] strTypes, string[] strDefaultValue, string strDbPath)
         {
             try
             {
                 SQLiteConnection sqlConnection = new SQLiteConnection("Data Source=" + strDbPath);
                 sqlConnection.Open();
                 SQLiteCommand objCommand = sqlConnection.CreateCommand();
-                objCommand.CommandText = "alter table " + strTale + " add column ";
+                objCommand.CommandText = "alter table " + strTable + " add column ";
                 for (int iLoop = 0; iLoop < strColumns.Count() - 1; iLoop++)
                 {
                     if (string.IsNullOrEmpty(strDefaultValue[iLoop]))
@@ -2388,7 +2388,7 @@ namespace evranex.com.magic.model
             }
         }
 
-        private static void AddTable(string strTable, string[] strFields, string[] strTypes, string strConstrains, string strDbPath)
+        private static void AddTable(string strTable, string[] strFields, string[] strTypes, string strConstraints, string strDbPath)
         {
             try
             {
@@ -2400,13 +2400,13 @@ namespace evranex.com.magic.model
                 {
                     command.CommandText = command.CommandText + "'" + strFields[iLoop] + "'" + " " + strTypes[iLoop] + ", ";
                 }
-                if (string.IsNullOrEmpty(strConstrains))
+                if (string.IsNullOrEmpty(strConstraints))
                 {
                     command.CommandText = command.CommandText + "'" + strFields[(strFields.Length - 1)] + "'" + " " + strTypes[(strTypes.Length - 1)] + ")";
                 }
                 else
                 {
-                    command.CommandText = command.CommandText + "'" + strFields[(strFields.Length - 1)] + "'" + " " + strTypes[(strTypes.Length - 1)] + ", " + strConstrains + ")";
+                    command.CommandText = command.CommandText + "'" + strFields[(strFields.Length - 1)] + "'" + " " + strTypes[(strTypes.Length - 1)] + ", " + strConstraints + ")";
                 }
                 command.ExecuteNonQuery();
                 command.Dispose();
@@ -2477,7 +2477,7 @@ namespace evranex.com.magic.model
             return ds;
         }
 
-        private static bool TableExits(string strTable, string strDbPath)
+        private static bool TableExists(string strTable, string strDbPath)
         {
             bool bTableExits = false;
             try

@@ -215,11 +215,11 @@ namespace evranex.com.magic.model {
             _arrThumbnailsToDownload = null;
         }
 
-        void OnProductDataRetrieved(Product objProject) {
+        void OnProductDataRetrieved(Product objProduct) {
             EventHandler<ProductAddedEventArgs> handler = productAddedHandler;
             if (handler != null) {
                 ProductAddedEventArgs e = new ProductAddedEventArgs() {
-                    Data = objProject
+                    Data = objProduct
                 };
                 handler(this, e);
             }

@@ -23,83 +23,83 @@ namespace evranex.com.magic.model
             {
                 string strIVPassed = CommonUtil.GenerateReandomIV(16);
                 string strKeyString = CommonUtil.GenerateHashSha256(strIVPassed, 32);
-                string usr = CommonUtil.EncryptString(strUserName, strKeyString, strIVPassed);
-                string pass = CommonUtil.EncryptString(strPassword, strKeyString, strIVPassed);
+                string strEncryptedUserName = CommonUtil.EncryptString(strUserName, strKeyString, strIVPassed);
+                string strEncryptedPassword = CommonUtil.EncryptString(strPassword, strKeyString, strIVPassed);
                 bool bTallyRequestSent = false;
                 
-                StringBuilder sbXML = new StringBuilder();
+                StringBuilder sbJSON = new StringBuilder();
                 
-                sbXML.Append("{\"object\": {\"userName\":\"");
-                sbXML.Append(usr);
-                sbXML.Append("\",\"password\":\"");
-                sbXML.Append(pass);
-                sbXML.Append("\",\"tenant\":\"");
-                sbXML.Append(Config.Tenant);
-                sbXML.Append("\",\"key\":\"");
-                sbXML.Append(strIVPassed);
-                sbXML.Append("\",\"device\":\"");
-                sbXML.Append(Config.DeviceType);
+                sbJSON.Append("{\"object\": {\"userName\":\"");
+                sbJSON.Append(strEncryptedUserName);
+                sbJSON.Append("\",\"password\":\"");
+                sbJSON.Append(strEncryptedPassword);
+                sbJSON.Append("\",\"tenant\":\"");
+                sbJSON.Append(Config.Tenant);
+                sbJSON.Append("\",\"key\":\"");
+                sbJSON.Append(strIVPassed);
+                sbJSON.Append("\",\"device\":\"");
+                sbJSON.Append(Config.DeviceType);
                 
                 if (!string.IsNullOrEmpty(strClever))
                 {
-                    sbXML.Append("\",\"cleverSo\":{"+ strClever + "}}}");
+                    sbJSON.Append("\",\"cleverSo\":{"+ strClever + "}}}");
                 }
                 else if (!string.IsNullOrEmpty(strGoogle))
                 {
-                    sbXML.Append("\",\"googleClassroomSO\": {\"accessToken\":\""+ strGoogle + "\"}}}");
+                    sbJSON.Append("\",\"googleClassroomSO\": {\"accessToken\":\""+ strGoogle + "\"}}}");
                 }
                 else if (!string.IsNullOrEmpty(strClassLink))
                 {
-                    sbXML.Append("\",\"classLinkSO\": {\"code\":\"" + strClassLink + "\"}}}");
+                    sbJSON.Append("\",\"classLinkSO\": {\"code\":\"" + strClassLink + "\"}}}");
                 }
                 else if (!string.IsNullOrEmpty(strSalesForceSSO))
                 {
-                    sbXML.Append("\","+ strSalesForceSSO + "}}");
+                    sbJSON.Append("\","+ strSalesForceSSO + "}}");
                 }
                 else if (!string.IsNullOrEmpty(strTCMClever))
                 {
-                    sbXML.Append("\"," + strTCMClever + "}}");
+                    sbJSON.Append("\"," + strTCMClever + "}}");
                 }
                 else if (!string.IsNullOrEmpty(strTallySSO))
                 {
-                    StringBuilder sbXMLTally = new StringBuilder();
+                    StringBuilder sbJSONTally = new StringBuilder();
 
-                    sbXMLTally.Append("{\"object\": {\"userName\":\"");
-                    sbXMLTally.Append(usr);
-                    sbXMLTally.Append("\",\"password\":\"");
-                    sbXMLTally.Append(pass);
+                    sbJSONTally.Append("{\"object\": {\"userName\":\"");
+                    sbJSONTally.Append(strEncryptedUserName);
+                    sbJSONTally.Append("\",\"password\":\"");
+                    sbJSONTally.Append(strEncryptedPassword);
 
-                    sbXMLTally.Append("\",\"tallySO\": {\"userName\":\""+ usr+ "\",\"password\":\"" + pass + "\"}");
+                    sbJSONTally.Append("\",\"tallySO\": {\"userName\":\""+ strEncryptedUserName+ "\",\"password\":\"" + strEncryptedPassword + "\"}");
 
-                    sbXMLTally.Append(",\"tenant\":\"");
-                    sbXMLTally.Append(Config.Tenant);
-                    sbXMLTally.Append("\",\"key\":\"");
-                    sbXMLTally.Append(strIVPassed);
-                    sbXMLTally.Append("\"}}");
-                    GetResponseFromRESTServicesWithPostData(Config.GetTokenURL, sbXMLTally.ToString(), OnResponseReceived(getTokenResponseHandler));
+                    sbJSONTally.Append(",\"tenant\":\"");
+                    sbJSONTally.Append(Config.Tenant);
+                    sbJSONTally.Append("\",\"key\":\"");
+                    sbJSONTally.Append(strIVPassed);
+                    sbJSONTally.Append("\"}}");
+                    GetResponseFromRESTServicesWithPostData(Config.GetTokenURL, sbJSONTally.ToString(), OnResponseReceived(getTokenResponseHandler));
                     bTallyRequestSent = true;
                 }
                 else
                 {
-                    sbXML.Append("\"}}");
+                    sbJSON.Append("\"}}");
                 }               
                 if (!string.IsNullOrEmpty(strCampion) && string.IsNullOrEmpty(strGoogle))
                 {
-                    StringBuilder sbXMLCampion = new StringBuilder();
+                    StringBuilder sbJSONCampion = new StringBuilder();
 
-                    sbXMLCampion.Append("{\"object\": {\"userName\":\"");
-                    sbXMLCampion.Append("ENCRYPTED_SERVICE_CREDENTIAL_PLACEHOLDER");
-                    sbXMLCampion.Append("\",\"password\":\"");
-                    sbXMLCampion.Append("ENCRYPTED_SERVICE_CREDENTIAL_PLACEHOLDER");
-                    sbXMLCampion.Append("\",\"tenant\":\"");
-                    sbXMLCampion.Append(Config.Tenant);
-                    sbXMLCampion.Append("\",\"campionSO\": {\"accessToken\":\""+ strCampion+"\"}}}");
+                    sbJSONCampion.Append("{\"object\": {\"userName\":\"");
+                    sbJSONCampion.Append("ENCRYPTED_SERVICE_CREDENTIAL_PLACEHOLDER");
+                    sbJSONCampion.Append("\",\"password\":\"");
+                    sbJSONCampion.Append("ENCRYPTED_SERVICE_CREDENTIAL_PLACEHOLDER");
+                    sbJSONCampion.Append("\",\"tenant\":\"");
+                    sbJSONCampion.Append(Config.Tenant);
+                    sbJSONCampion.Append("\",\"campionSO\": {\"accessToken\":\""+ strCampion+"\"}}}");
 
-                    GetResponseFromRESTServicesWithPostData(Config.GetTokenURL, sbXMLCampion.ToString(), OnResponseReceived(getTokenResponseHandler));
+                    GetResponseFromRESTServicesWithPostData(Config.GetTokenURL, sbJSONCampion.ToString(), OnResponseReceived(getTokenResponseHandler));
                 }
                 else if (!bTallyRequestSent)
                 {
-                    GetResponseFromRESTServicesWithPostData(Config.GetTokenURL, sbXML.ToString(), OnResponseReceived(getTokenResponseHandler));
+                    GetResponseFromRESTServicesWithPostData(Config.GetTokenURL, sbJSON.ToString(), OnResponseReceived(getTokenResponseHandler));
                 }               
             }
             catch (Exception ex)
@@ -273,8 +273,8 @@ namespace evranex.com.magic.model
                 {
                     return;
                 }
-                string strrnkForgetPassworet = Config.ForgetPasswordURL.Replace("[USERNAME]", strUserNameEmailId).Replace("[TENANT]", strTenant);
-                GetResponseFromRESTServices(strrnkForgetPassworet, OnResponseReceived(forgetPasswordHandler));
+                string strForgetPasswordURL = Config.ForgetPasswordURL.Replace("[USERNAME]", strUserNameEmailId).Replace("[TENANT]", strTenant);
+                GetResponseFromRESTServices(strForgetPasswordURL, OnResponseReceived(forgetPasswordHandler));
             }
             catch (Exception ex)
             {

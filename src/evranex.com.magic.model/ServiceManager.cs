@@ -204,21 +204,21 @@ namespace evranex.com.magic.model
             _strUndownloadedProducts = string.Empty;
             DataSet dsProducts = DatabaseManager.Instance.FetchAllProducts();
             int[] iProductIdArr = new int[dsProducts.Tables["products"].Rows.Count];
-            bool categoryFound = false;
+            bool bProductFound = false;
             int i, j;
             string[] strIDArray = strIDs.Split(',');
             DataTable dtProducts = dsProducts.Tables["products"];
             DataRowCollection drcProducts = dtProducts.Rows;
             for (j = 0; j < strIDArray.Length; j++)
             {
-                categoryFound = false;
+                bProductFound = false;
                 for (i = 0; i < drcProducts.Count; i++)
                 {
                     string strProductID = drcProducts[i]["productId"].ToString();
                     if (strProductID.Equals(strIDArray[j]))
                     {
                         iProductIdArr[i] = Convert.ToInt32(strProductID);
-                        categoryFound = true;
+                        bProductFound = true;
                         break;
                     }
                 }
@@ -232,17 +232,17 @@ namespace evranex.com.magic.model
                     catch
                     {
                     }
-                    categoryFound = false;
+                    bProductFound = false;
                 }
-                if (categoryFound && string.IsNullOrEmpty(_strDownloadedProducts))
+                if (bProductFound && string.IsNullOrEmpty(_strDownloadedProducts))
                 {
                     _strDownloadedProducts = strIDArray[j];
                 }
-                else if (categoryFound && !string.IsNullOrEmpty(_strDownloadedProducts))
+                else if (bProductFound && !string.IsNullOrEmpty(_strDownloadedProducts))
                 {
                     _strDownloadedProducts = _strDownloadedProducts + "," + strIDArray[j];
                 }
-                if (categoryFound == false)
+                if (bProductFound == false)
                 {
                     if (_strUndownloadedProducts == string.Empty)
                     {
@@ -448,25 +448,25 @@ namespace evranex.com.magic.model
         /// <param name="bUpdate">Whether it is updated.</param>
         private void StartAsynchronousDownload(string strURL, string strLocation, string strProductID, bool bUpdate = false)
         {
-            DownloadFileAsyncExtended intWebClient = new DownloadFileAsyncExtended();
-            intWebClient.DownloadProgressChanged += DownloadProgressChanged;
+            DownloadFileAsyncExtended objWebClient = new DownloadFileAsyncExtended();
+            objWebClient.DownloadProgressChanged += DownloadProgressChanged;
             if (bUpdate)
             {
-                intWebClient.DownloadCompleted += UpdateCompleted;
+                objWebClient.DownloadCompleted += UpdateCompleted;
             }
             else
             {
-                intWebClient.DownloadCompleted += DownloadCompleted;
+                objWebClient.DownloadCompleted += DownloadCompleted;
             }
-            DownloadParams objWC = new DownloadParams();
-            objWC.Uri = new Uri(strURL);
-            objWC.Path = strLocation;
-            objWC.ExtraInfo = strProductID;
+            DownloadParams objDownloadParams = new DownloadParams();
+            objDownloadParams.Uri = new Uri(strURL);
+            objDownloadParams.Path = strLocation;
+            objDownloadParams.ExtraInfo = strProductID;
 
-            _objWebClients.Add(intWebClient);
-            intWebClient.DowloadFileAsync(strURL, strLocation, objWC, false, true);
-            objWC = null;
-            intWebClient = null;
+            _objWebClients.Add(objWebClient);
+            objWebClient.DowloadFileAsync(strURL, strLocation, objDownloadParams, false, true);
+            objDownloadParams = null;
+            objWebClient = null;
         }
         #endregion
     }
