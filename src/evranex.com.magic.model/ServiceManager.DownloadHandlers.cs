@@ -173,7 +173,6 @@ namespace evranex.com.magic.model {
             if (timer != null) {
                 timer.Tick -= new EventHandler(SynchronizeTimerTick);
                 timer.Stop();
-                timer = null;
             }
             SendSynchronizeCompleteEvent();
         }

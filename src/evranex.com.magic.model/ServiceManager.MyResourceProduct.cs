@@ -17,7 +17,7 @@ namespace evranex.com.magic.model
             string sProductListImagePath;
             string sDownloadPath;
             string filterType;
-            string filterId;
+            string filterRange;
             vo.ProductFilters productFilter;
             string sVersion;
             string sExistingVersion;
@@ -68,16 +68,16 @@ namespace evranex.com.magic.model
                 _currentProduct.ListImagePath = sProductListImagePath;
             }
 
-            _currentProduct.ThumbnailHeight = Convert.ToInt32(0);
-            _currentProduct.ThumbnailWidth = Convert.ToInt32(0);
+            _currentProduct.ThumbnailHeight = 0;
+            _currentProduct.ThumbnailWidth = 0;
             _currentProduct.Description = string.Empty;
             _currentProduct.ISBN10 = string.Empty;
             _currentProduct.ISBN13 = string.Empty;
-            _currentProduct.LaunchToolId = Convert.ToString(0);
+            _currentProduct.LaunchToolId = "0";
             _currentProduct.LaunchToolType = "";
-            _currentProduct.PssUpdatePswdVisibility = Convert.ToBoolean(false);
+            _currentProduct.PssUpdatePswdVisibility = false;
             _currentProduct.ReadingLevel = string.Empty;
-            _currentProduct.ShowReadingLevelInfo = Convert.ToBoolean(false);
+            _currentProduct.ShowReadingLevelInfo = false;
             _currentProduct.UDID = Network.MACAddress;
 
             if (_currentProduct.Type == ProductType.DTBView || _currentProduct.Type == ProductType.htmlview || _currentProduct.Type == ProductType.webview)
@@ -103,8 +103,8 @@ namespace evranex.com.magic.model
                     Config.DownloadPath);
             }
 
-            _currentProduct.ManageSessionData = Convert.ToBoolean(true);
-            _currentProduct.CollectionChangable = Convert.ToBoolean(true);
+            _currentProduct.ManageSessionData = true;
+            _currentProduct.CollectionChangable = true;
             _currentProduct.RenderMetadata = string.Empty;
             _currentProduct.SysDate = string.Empty;
             _currentProduct.SubStartDate = string.Empty;
@@ -112,27 +112,27 @@ namespace evranex.com.magic.model
             // As the values starts from 1 and the value for 0 is the highest
             // taking the max value as 32767 assuming there won't be 32767 products
 
-            _currentProduct.ProductOrder = Convert.ToString(((short)32767));
+            _currentProduct.ProductOrder = short.MaxValue.ToString();
 
             // Checking whether data have filterList, if then retriving the filter values and populating the listProductfilter object.
             if (HasProperty(data, "filterList") == true)
             {
                 _currentProduct.ListProductFilters = new List<vo.ProductFilters>();
-                foreach (var thisDynamic in data.filterList)
+                foreach (var objFilter in data.filterList)
                 {
-                    filterType = thisDynamic.name.Value.ToString();
-                    filterId = thisDynamic.range.Value.ToString();
+                    filterType = objFilter.name.Value.ToString();
+                    filterRange = objFilter.range.Value.ToString();
 
-                    if (filterType == "popularcat" && string.IsNullOrEmpty(filterId))
+                    if (filterType == "popularcat" && string.IsNullOrEmpty(filterRange))
                     {
-                        filterId = Convert.ToString(_currentProduct.Type);
+                        filterRange = Convert.ToString(_currentProduct.Type);
                     }
-                    else if (filterType == "productmetalanguage" && string.IsNullOrEmpty(filterId))
+                    else if (filterType == "productmetalanguage" && string.IsNullOrEmpty(filterRange))
                     {
-                        filterId = "0";
+                        filterRange = "0";
                     }
 
-                    productFilter = new vo.ProductFilters(filterType, filterId);
+                    productFilter = new vo.ProductFilters(filterType, filterRange);
                     _currentProduct.ListProductFilters.Add(productFilter);
                 }
             }
@@ -142,7 +142,7 @@ namespace evranex.com.magic.model
             // Get the parent
             _currentProduct.Parent = (HasProperty(data, "parent") == true ? data.parent : string.Empty);
 
-            _currentProduct.OptionalUpdate = Convert.ToBoolean(false);
+            _currentProduct.OptionalUpdate = false;
             _currentProduct.UpdateType = ContentUpdateType.FILE_UPDATED;
 
 
@@ -172,8 +172,8 @@ namespace evranex.com.magic.model
 
             _currentProduct.KeyWords = string.Empty;
             _currentProduct.ThumbnailVersion = (HasProperty(data, "thumbnailVersion") == true ? Convert.ToString(data.thumbnailVersion) : string.Empty);
-            _currentProduct.ReaderThemeID = Convert.ToString(0);
-            _currentProduct.ReaderThemeVersion = Convert.ToString(0);
+            _currentProduct.ReaderThemeID = "0";
+            _currentProduct.ReaderThemeVersion = "0";
             _currentProduct.Favourite = IsFavourite(data);
             _currentProduct.Assigned = IsAssigned(data);
             _currentProduct.Genre = (HasJsonProperty(data, "genreNames") == true ? GetGenreNames(data) : string.Empty);

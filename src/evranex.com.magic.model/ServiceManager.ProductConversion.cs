@@ -17,70 +17,70 @@ namespace evranex.com.magic.model
     {   
         private Product ConvertJsonToProduct(dynamic data, bool bUpdateKey)
         {
-            string strID = string.Empty;
+            string strValue = string.Empty;
             string tempStr = string.Empty;
 
             Product objProduct = new Product();
 
-            strID = data.productId;
+            strValue = data.productId;
 
-            if (String.IsNullOrEmpty(strID))
+            if (String.IsNullOrEmpty(strValue))
             {
                 return null;
             }
-            objProduct.ID = strID;
+            objProduct.ID = strValue;
 
-            strID = data.title;
-            objProduct.Name = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            strValue = data.title;
+            objProduct.Name = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
 
-            strID = data.author;
-            objProduct.Author = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            strValue = data.author;
+            objProduct.Author = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
 
-            strID = data.cartImage;
-            if (String.IsNullOrEmpty(strID) || !CommonUtil.IsValidUrl(strID))
+            strValue = data.cartImage;
+            if (String.IsNullOrEmpty(strValue) || !CommonUtil.IsValidUrl(strValue))
             {
                 return null;
             }
-            objProduct.ListImagePath = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            objProduct.ListImagePath = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
 
-            strID = data.thumnailImage;
-            if (String.IsNullOrEmpty(strID) || !CommonUtil.IsValidUrl(strID))
+            strValue = data.thumnailImage;
+            if (String.IsNullOrEmpty(strValue) || !CommonUtil.IsValidUrl(strValue))
             {
                 return null;
             }
-            objProduct.GridImagePath = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            objProduct.GridImagePath = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
             objProduct.ThumbnailHeight = data.thumbnailImgHgt != null ? data.thumbnailImgHgt : 0;
             objProduct.ThumbnailWidth = data.thumbnailImgWdt != null ? data.thumbnailImgWdt : 0;
 
-            strID = data.description;
-            objProduct.Description = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            strValue = data.description;
+            objProduct.Description = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
 
-            strID = data.isbn10;
-            objProduct.ISBN10 = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            strValue = data.isbn10;
+            objProduct.ISBN10 = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
 
-            strID = data.isbn13;
-            objProduct.ISBN13 = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            strValue = data.isbn13;
+            objProduct.ISBN13 = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
 
-            strID = data.productType;
-            objProduct.Type = GetProductType(strID);
+            strValue = data.productType;
+            objProduct.Type = GetProductType(strValue);
             
-            strID = data.launchToolId;
-            objProduct.LaunchToolId = String.IsNullOrEmpty(strID) ? "0" : strID;
+            strValue = data.launchToolId;
+            objProduct.LaunchToolId = String.IsNullOrEmpty(strValue) ? "0" : strValue;
 
-            strID = data.launchToolType;
-            objProduct.LaunchToolType = String.IsNullOrEmpty(strID) ? "" : strID;
+            strValue = data.launchToolType;
+            objProduct.LaunchToolType = String.IsNullOrEmpty(strValue) ? "" : strValue;
             objProduct.PssUpdatePswdVisibility = objProduct.Type.Equals(ProductType.App)
                                                &&
                                                  !objProduct.LaunchToolType.ToLower().Equals("sso tile");
 
-            strID = data.readingLevel;
-            objProduct.ReadingLevel = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            strValue = data.readingLevel;
+            objProduct.ReadingLevel = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
             objProduct.ShowReadingLevelInfo = (objProduct.ReadingLevel != null && objProduct.ReadingLevel.Trim() != string.Empty);
 
             objProduct.UDID = Network.MACAddress;
 
-            strID = data.downloadPath != null ? data.downloadPath.Value : string.Empty;
-            tempStr = strID;
+            strValue = data.downloadPath != null ? data.downloadPath.Value : string.Empty;
+            tempStr = strValue;
             
             if (objProduct.Type == ProductType.App || objProduct.Type == ProductType.MyTools_Link || objProduct.Type == ProductType.MyTools_Application)
             {
@@ -101,8 +101,8 @@ namespace evranex.com.magic.model
             objProduct.ManageSessionData = true;
             objProduct.CollectionChangable = true;
 
-            strID = data.renderMetadata;
-            objProduct.RenderMetadata = String.IsNullOrEmpty(strID) ? string.Empty : strID;
+            strValue = data.renderMetadata;
+            objProduct.RenderMetadata = String.IsNullOrEmpty(strValue) ? string.Empty : strValue;
 
             if (data.sysDate != null)
             {
@@ -123,20 +123,20 @@ namespace evranex.com.magic.model
                 objProduct.SubExpiryDate = String.IsNullOrEmpty(dt.ToString()) ? string.Empty : GetFormatedDateTimeString(dt);
             }
 
-            strID = data.productOrder;
-            objProduct.ProductOrder = (!String.IsNullOrEmpty(strID) && Convert.ToInt32(strID) != 0) ? strID : ((short)32767).ToString(); //Set the maximum value to product order, so that product comes last in the shelf
+            strValue = data.productOrder;
+            objProduct.ProductOrder = (!String.IsNullOrEmpty(strValue) && Convert.ToInt32(strValue) != 0) ? strValue : short.MaxValue.ToString(); //Set the maximum value to product order, so that product comes last in the shelf
 
             if (data.ToString().Contains("filterList"))
             {
                 objProduct.ListProductFilters = new List<ProductFilters>();
                 foreach (dynamic obj in data.filterList)
                 {
-                    ProductFilters fil = new ProductFilters(obj.name.Value.ToString(), obj.range.Value.ToString());
-                    objProduct.ListProductFilters.Add(fil);
+                    ProductFilters objFilter = new ProductFilters(obj.name.Value.ToString(), obj.range.Value.ToString());
+                    objProduct.ListProductFilters.Add(objFilter);
                 }
             }
 
-            string id = String.Empty;
+            string strStoredVersion = String.Empty;
             string strVersion = string.Empty;
             string strProductKey = string.Empty;
 
@@ -150,7 +150,7 @@ namespace evranex.com.magic.model
 
                 if (ds.Tables["Products"].Rows.Count == 0 || string.IsNullOrEmpty(ds.Tables["Products"].Rows[0]["Version"].ToString()))
                 {
-                    id = "";
+                    strStoredVersion = "";
 
                     if (!string.IsNullOrEmpty(strProductKey) && !Syncing && bUpdateKey != false)
                         objProduct.Key = strProductKey;
@@ -159,7 +159,7 @@ namespace evranex.com.magic.model
                 }
                 else
                 {
-                    id = ds.Tables["Products"].Rows[0]["Version"].ToString().Trim();
+                    strStoredVersion = ds.Tables["Products"].Rows[0]["Version"].ToString().Trim();
 
                     if (!string.IsNullOrEmpty(strProductKey) && !Syncing && bUpdateKey != false)
                         objProduct.Key = strProductKey;
@@ -179,11 +179,11 @@ namespace evranex.com.magic.model
                     objProduct.ForceUpdate = false;
                     objProduct.Version = "";                    
                 }
-                else if (String.IsNullOrEmpty(strVersion) || (id).Equals(strVersion))
+                else if (String.IsNullOrEmpty(strVersion) || (strStoredVersion).Equals(strVersion))
                 {
                     objProduct.OptionalUpdate = false;
                     objProduct.ForceUpdate = false;
-                    objProduct.Version = id;                    
+                    objProduct.Version = strStoredVersion;                    
                 }
                 else
                 {
@@ -233,17 +233,17 @@ namespace evranex.com.magic.model
             strVersion = string.Empty;
 
 
-            strID = data.readerThemeId;
-            objProduct.ReaderThemeID = String.IsNullOrEmpty(strID) ? "0" : strID;
-            strID = data.readerThemeVersion;
-            objProduct.ReaderThemeVersion = String.IsNullOrEmpty(strID) ? "0" : strID;
+            strValue = data.readerThemeId;
+            objProduct.ReaderThemeID = String.IsNullOrEmpty(strValue) ? "0" : strValue;
+            strValue = data.readerThemeVersion;
+            objProduct.ReaderThemeVersion = String.IsNullOrEmpty(strValue) ? "0" : strValue;
 
-            strID = data.isAvlToTeachers;
-            if (String.IsNullOrEmpty(strID))
+            strValue = data.isAvlToTeachers;
+            if (String.IsNullOrEmpty(strValue))
             {
                 objProduct.ResourceType = ResourceType.NONE;
             }
-            else if (strID.Equals("1") || strID.ToLower().Equals("true"))
+            else if (strValue.Equals("1") || strValue.ToLower().Equals("true"))
             {
                 objProduct.ResourceType = ResourceType.TEACHERS_SCHOOL;
             }
@@ -252,8 +252,8 @@ namespace evranex.com.magic.model
                 objProduct.ResourceType = ResourceType.NONE;
             }
 
-            strID = data.thumbnailVersion;
-            objProduct.ThumbnailVersion = String.IsNullOrEmpty(strID) ? "0" : strID;
+            strValue = data.thumbnailVersion;
+            objProduct.ThumbnailVersion = String.IsNullOrEmpty(strValue) ? "0" : strValue;
 
             objProduct.Folder = false;
             objProduct.Parent = "";

@@ -19,7 +19,7 @@ namespace evranex.com.magic.model {
             Product product = new Product();
             str = data.productId;
             if (string.IsNullOrEmpty(str)) {
-                return (Product)null;
+                return null;
             }
             else {
                 product.ID = str;
@@ -43,7 +43,7 @@ namespace evranex.com.magic.model {
                     product.ProductServerPath = string.Empty;
                 }
                 else if (string.IsNullOrEmpty(str) || !CommonUtil.IsValidUrl(str)) {
-                    return (Product)null;
+                    return null;
                 }
                 else {
                     product.ProductServerPath = string.IsNullOrEmpty(data.downloadPath.Value) ? string.Empty : CreateProductDownloadPath(product.ID, Network.MACAddress, data.downloadPath.Value, Config.AppID, Config.DeviceType, Config.Tenant, Config.DownloadPath);
@@ -71,14 +71,14 @@ namespace evranex.com.magic.model {
                 str = data.contentVersion;
                 str = string.IsNullOrEmpty(str) ? string.Empty : str;
                 product.Version = str;
-                string str2 = string.Empty;
+                string strKeyWords = string.Empty;
                 if (data.ToString().Contains("listTagName")) {
                     foreach (dynamic obj in data.listTagName) {
-                        string _str = obj.Value.ToString();
-                        str2 = str2 + _str.Replace("\r\n", "") + "|";
+                        string strTag = obj.Value.ToString();
+                        strKeyWords = strKeyWords + strTag.Replace("\r\n", "") + "|";
                     }
                 }
-                product.KeyWords = string.IsNullOrEmpty(str2) ? string.Empty : str2;
+                product.KeyWords = string.IsNullOrEmpty(strKeyWords) ? string.Empty : strKeyWords;
 
                 str = data.readerThemeId;
                 product.ReaderThemeID = string.IsNullOrEmpty(str) ? "0" : str;

@@ -29,15 +29,11 @@ namespace evranex.com.magic.model
             string[] strDateArr = strDate.Split('-');
             string[] strTimeArr = strTime.Split(':');
 
-            DateTime dtMyDate;
-            DateTime.TryParse(str, out dtMyDate);
-
             DateTime dtCreated = new DateTime(int.Parse(strDateArr[2]), int.Parse(strDateArr[0]),
                 int.Parse(strDateArr[1]), int.Parse(strTimeArr[0]), int.Parse(strTimeArr[1]),
                 int.Parse(strTimeArr[2]), DateTimeKind.Utc);
 
-            string str2 = dtCreated.ToString("MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-            return str2;
+            return dtCreated.ToString("MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         private ProductType GetProductType(string strProductType)
@@ -143,18 +139,18 @@ namespace evranex.com.magic.model
         {
             if (!bHasServiceError)
             {
-                List<KeyValuePair<string, Product>> NewProducts = new List<KeyValuePair<string, Product>>();
+                List<KeyValuePair<string, Product>> lstNewProducts = new List<KeyValuePair<string, Product>>();
 
                 foreach (KeyValuePair<string, Product> objProduct in _lstProducts)
                 {
-                    NewProducts.Add(objProduct);
+                    lstNewProducts.Add(objProduct);
                 }
                 
                 if (!string.IsNullOrEmpty(_strDownloadedProducts))
                 {
                     string[] strProductId = _strDownloadedProducts.Split(new char[1] { ',' });
                     // Updating Product Info
-                    foreach (KeyValuePair<string, Product> objInfo in NewProducts)
+                    foreach (KeyValuePair<string, Product> objInfo in lstNewProducts)
                     {
                         if(strProductId != null)
                         if (strProductId.Contains(objInfo.Key))
@@ -376,9 +372,9 @@ namespace evranex.com.magic.model
                     else
                     {
 
-                        KeyValuePair<string, Product> objProductInfo1 = new KeyValuePair<string, Product>(objProduct.ID, objProduct);
-                        _lstThumbnailUpdate.Add(objProductInfo1);
-                        ProcessThumbnailUpdate(objProductInfo1.Value);
+                        KeyValuePair<string, Product> objThumbnailUpdate = new KeyValuePair<string, Product>(objProduct.ID, objProduct);
+                        _lstThumbnailUpdate.Add(objThumbnailUpdate);
+                        ProcessThumbnailUpdate(objThumbnailUpdate.Value);
                     }
                     
                     objProduct.Folder = Convert.ToBoolean(objDataRow["Folder"]);
@@ -416,15 +412,11 @@ namespace evranex.com.magic.model
                 KeyValuePair<string, Product> currentProduct = _lstProducts[i];
                 if (currentProduct.Key == objProduct.ID)
                 {
-                    currentProduct = _lstProducts[i];
                     currentProduct.Value.DownloadedPercentage = objProduct.DownloadedPercentage;
-                    KeyValuePair<string, Product> currentProduct1 = _lstProducts[i];
-                    currentProduct1.Value.DownloadedSize = objProduct.DownloadedSize;
-                    KeyValuePair<string, Product> currentProduct2 = _lstProducts[i];
-                    currentProduct2.Value.IsArchivable = objProduct.IsArchivable;
-                    KeyValuePair<string, Product> currentProduct3 = _lstProducts[i];
-                    currentProduct3.Value.IsDownloaded = objProduct.IsDownloaded;
-                    _lstProducts[i].Value.IsProductExtracted = objProduct.IsProductExtracted;
+                    currentProduct.Value.DownloadedSize = objProduct.DownloadedSize;
+                    currentProduct.Value.IsArchivable = objProduct.IsArchivable;
+                    currentProduct.Value.IsDownloaded = objProduct.IsDownloaded;
+                    currentProduct.Value.IsProductExtracted = objProduct.IsProductExtracted;
                     break;
                 }
             }
@@ -432,14 +424,14 @@ namespace evranex.com.magic.model
             if (!Directory.Exists(Config.EvraNexContent))
                 Directory.CreateDirectory(Config.EvraNexContent);
 
-            string strContentFolder = Config.EvraNexContent + "\\" +
+            string strThumbnailFile = Config.EvraNexContent + "\\" +
                 objProduct.ID + CommonUtil.ConcatenateString(".", "png");
 
-            if (File.Exists(strContentFolder))
+            if (File.Exists(strThumbnailFile))
             {
                 try
                 {
-                    File.Delete(strContentFolder);
+                    File.Delete(strThumbnailFile);
                 }
                 catch (Exception)
                 {
@@ -450,7 +442,7 @@ namespace evranex.com.magic.model
                     return;
                 }
             }
-            this.StartAsynchronousDownload(objProduct.GridImagePath, strContentFolder,
+            this.StartAsynchronousDownload(objProduct.GridImagePath, strThumbnailFile,
                                 objProduct.ID, true);
         }
 
@@ -459,15 +451,13 @@ namespace evranex.com.magic.model
             return _objContentSecurer.DecryptString(strData);
         }
 
-        private string CreateProductDownloadPath(string productId, string MacId, string DownloadServerUrl,
-            string APP_ID, string deviceType, string tenantId, string DOWNLOADURL)
+        private string CreateProductDownloadPath(string strProductID, string strMacID, string strDownloadServerURL,
+            string strAppID, string strDeviceType, string strTenant, string strDownloadURL)
         {
-            string param = DOWNLOADURL.Replace("[DOWNLOADSERVERPATH]",
-                        DownloadServerUrl).Replace("[PRODUCTID]",
-                        productId.ToString()).Replace("[DEVICETYPE]",
-                        deviceType).Replace("[UUID]", MacId).Replace("[TENANT]", tenantId).Replace("[APPID]", APP_ID);
-           
-            return param;
+            return strDownloadURL.Replace("[DOWNLOADSERVERPATH]",
+                        strDownloadServerURL).Replace("[PRODUCTID]",
+                        strProductID).Replace("[DEVICETYPE]",
+                        strDeviceType).Replace("[UUID]", strMacID).Replace("[TENANT]", strTenant).Replace("[APPID]", strAppID);
         }
 
         private void GetResponseFromRESTServicesWithPostData(string strURL, string strParams, Action<object> OnResponseReceived)
@@ -476,18 +466,18 @@ namespace evranex.com.magic.model
             {
                 if (Config.ReadOnlyMode)
                     return;
-                AccessRestServiceVO objrestVO = new AccessRestServiceVO();
-                objrestVO.URL = strURL;
-                objrestVO.Params = strParams;
+                AccessRestServiceVO objRestVO = new AccessRestServiceVO();
+                objRestVO.URL = strURL;
+                objRestVO.Params = strParams;
 
                 AccessRestService objRestService = new AccessRestService(HTTPRequestMethods.POST);
-                objRestService.StartTask(objrestVO, OnResponseReceived);
+                objRestService.StartTask(objRestVO, OnResponseReceived);
             }
-            catch (Exception exx)
+            catch (Exception ex)
             {
                 HandleException.ExceptionLogging(Config.LogFile, "ServiceManager ==> GetResponseFromRESTServices() " +
-                                                 exx.Message,
-                                                    exx.StackTrace, Config.WriteLog);
+                                                 ex.Message,
+                                                    ex.StackTrace, Config.WriteLog);
             }
         }
         public void GetResponseFromRESTServices(string strURL, Action<object> OnResponseReceived)
@@ -503,19 +493,19 @@ namespace evranex.com.magic.model
             {
                 if (Config.ReadOnlyMode)
                     return;
-                AccessRestServiceVO objrestVO = new AccessRestServiceVO();
-                objrestVO.URL = strURL;
-                objrestVO.ContentType = strContentType;
+                AccessRestServiceVO objRestVO = new AccessRestServiceVO();
+                objRestVO.URL = strURL;
+                objRestVO.ContentType = strContentType;
 
                 AccessRestService objRestService = new AccessRestService(HTTPRequestMethods.GET);
-                objRestService.StartTask(objrestVO, OnResponseReceived);
+                objRestService.StartTask(objRestVO, OnResponseReceived);
 
             }
-            catch (Exception exx)
+            catch (Exception ex)
             {
                 HandleException.ExceptionLogging(Config.LogFile, "ServiceManager ==> GetResponseFromRESTServices() " +
-                                                 exx.Message,
-                                                    exx.StackTrace, Config.WriteLog);
+                                                 ex.Message,
+                                                    ex.StackTrace, Config.WriteLog);
             }
         }
 

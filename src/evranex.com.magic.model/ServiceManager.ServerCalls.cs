@@ -171,7 +171,6 @@ namespace evranex.com.magic.model
                 {
                     GetMyResourceData(strToken, sb.ToString(), strUserName);
                 }
-                asm = null;
             }
             catch (Exception ex)
             {
@@ -216,7 +215,6 @@ namespace evranex.com.magic.model
                 {
                     GetMyResourceData(strToken, sb.ToString(), strUserName);
                 }
-                asm = null;
             }
             catch (Exception ex)
             {

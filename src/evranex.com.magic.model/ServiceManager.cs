@@ -188,10 +188,9 @@ namespace evranex.com.magic.model
 
         private void CheckNow(object sender, EventArgs e)
         {
-            var dispatcher = (DispatcherTimer)sender;
-            dispatcher.Stop();
-            dispatcher.Tick -= CheckNow;
-            dispatcher = null;
+            var objTimer = (DispatcherTimer)sender;
+            objTimer.Stop();
+            objTimer.Tick -= CheckNow;
             contentThemeDownloadHandler?.Invoke(null, null);
         }
 
@@ -465,8 +464,6 @@ namespace evranex.com.magic.model
 
             _objWebClients.Add(objWebClient);
             objWebClient.DowloadFileAsync(strURL, strLocation, objDownloadParams, false, true);
-            objDownloadParams = null;
-            objWebClient = null;
         }
         #endregion
     }
