@@ -51,7 +51,7 @@ namespace Backend.Tests
             Db.InsertProductResourcesData("u", "7", strObjectID, "t", "Ann's page", "http://d", @"c:\O'Brien\" + strObjectID, "cs", strActionType, "note", "false");
 
         [Fact]
-        public void D1_CreatedDatabaseStoresProductWithEncryptedTitle()
+        public void CreatedDatabaseStoresProductWithEncryptedTitle()
         {
             TestHost.NewUserData();
             DatabaseManager.Instance.Add(NewProduct("7", "Moby Dick"));
@@ -65,7 +65,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D2_ProductRecordIsUpdatedAndDeleted()
+        public void ProductRecordIsUpdatedAndDeleted()
         {
             TestHost.NewUserData();
             Product p = NewProduct("7", "Moby Dick");
@@ -97,7 +97,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D3_ProductFilterRangeIsUpdated()
+        public void ProductFilterRangeIsUpdated()
         {
             TestHost.NewUserData();
             Db.InsertProductFilterInfo("('7','Genre','Fiction')");
@@ -106,7 +106,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D4_DownloadStateIsStoredAndResetByNotDownloaded()
+        public void DownloadStateIsStoredAndResetByNotDownloaded()
         {
             TestHost.NewUserData();
             Product p = NewProduct("7", "A");
@@ -125,7 +125,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D5_PurchasedProductsAreCountedOnce()
+        public void PurchasedProductsAreCountedOnce()
         {
             TestHost.NewUserData();
             Db.AddPurchasedProducts(new[] { "1", "2" }.Select(s => new PurchasedProducts { ID = s }).ToList());
@@ -134,7 +134,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D6_CollectionsAreRenamedFilledMovedAndDeleted()
+        public void CollectionsAreRenamedFilledMovedAndDeleted()
         {
             TestHost.NewUserData();
             Assert.False(Db.IsCollectionNameExist("Mira's Picks"));
@@ -155,7 +155,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D7_ReadingDataIsUpdatedMarkedSyncedAndDeleted()
+        public void ReadingDataIsUpdatedMarkedSyncedAndDeleted()
         {
             TestHost.NewUserData();
             ProductData n = NewData("T1", "note"), h = NewData("T2", "highlight");
@@ -177,7 +177,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D8_AnalyticsStatementIsDeleted()
+        public void AnalyticsStatementIsDeleted()
         {
             TestHost.NewUserData();
             Db.InsertTincanTransaction(new TinCanTransaction { ID = "x1", Data = "{}", AdditionalInfo = "i" });
@@ -188,7 +188,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D9_AssignmentWithAttachmentsIsStoredMarkedAndDeleted()
+        public void AssignmentWithAttachmentsIsStoredMarkedAndDeleted()
         {
             TestHost.NewUserData();
             AssignmentDetailVO objAssignment = NewAssignment();
@@ -214,7 +214,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D10_MasterKeyIsSavedAndUpdated()
+        public void MasterKeyIsSavedAndUpdated()
         {
             TestHost.NewUserData();
             Db.SaveMasterKey("k1");
@@ -223,7 +223,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D11_ResourcesAndTeacherSubmissionsAreUpdatedUploadedAndDeleted()
+        public void ResourcesAndTeacherSubmissionsAreUpdatedUploadedAndDeleted()
         {
             TestHost.NewUserData();
             AddResource("o1", "ADD");
@@ -249,7 +249,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D12_AppliedLanguageIsReplaced()
+        public void AppliedLanguageIsReplaced()
         {
             TestHost.NewUserData();
             Assert.Equal("en-US", Single(Db.FetchAppliedLanguage())["Name"]);
@@ -260,7 +260,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void D13_ReaderThemeIsStoredAndDeleted()
+        public void ReaderThemeIsStoredAndDeleted()
         {
             TestHost.NewUserData();
             Db.InsertReaderThemeInfo("3", "1.2");

@@ -51,7 +51,7 @@ namespace Backend.Tests
         #region Jobs
 
         [Fact]
-        public void S1_GetTokenAnswersTheSignedInUsersToken()
+        public void GetTokenAnswersTheSignedInUsersToken()
         {
             NewUserData();
             dynamic r = On(nameof(ServiceManager.OnGetTokenResponseReceived), () => Service.GetToken("learner1", "secret1"));
@@ -59,7 +59,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S2_ValidateTokenAnswersTheTokensUser()
+        public void ValidateTokenAnswersTheTokensUser()
         {
             NewUserData();
             RestServiceResponseEventArgs e = WaitFor<RestServiceResponseEventArgs>(h => Service.OnValidateTokenResponseReceived += h,
@@ -69,7 +69,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S4_GetProductDataGivesTheProductsMetadata()
+        public void GetProductDataGivesTheProductsMetadata()
         {
             NewUserData();
             Product p = WaitCallback<Product>(cb => Service.GetProductData("101", "learner1", cb));
@@ -80,7 +80,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S5_NotificationsAreReadAndMarkedRead()
+        public void NotificationsAreReadAndMarkedRead()
         {
             NewUserData();
             dynamic r = On(nameof(ServiceManager.NotificationReadStatusUpdatedResponseReceived), () => Service.UpdateNotificationItemReadStatus("learner1", TOKEN, "n2", true));
@@ -93,14 +93,14 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S6_GetAssessmentAssignmentCountCountsTheUsersAssignments()
+        public void GetAssessmentAssignmentCountCountsTheUsersAssignments()
         {
             NewUserData();
             Assert.Equal(3, (int)On(nameof(ServiceManager.GetAssessmentAssignmentCountResponseReceived), () => Service.GetAssessmentAssignmentCount(TOKEN)).count);
         }
 
         [Fact]
-        public void S7_SendForgetPasswordRequestNamesTheUsersAddress()
+        public void SendForgetPasswordRequestNamesTheUsersAddress()
         {
             NewUserData();
             dynamic r = On(nameof(ServiceManager.ForgetPasswordResponseReceived), () => Service.SendForgetPasswordRequest("learner1", "evranex"));
@@ -108,7 +108,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S8_ReadingDataSentIsSyncedBack()
+        public void ReadingDataSentIsSyncedBack()
         {
             NewUserData();
             Action objDone = () => { };
@@ -121,7 +121,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S9_FetchProfileImageWritesTheImageFile()
+        public void FetchProfileImageWritesTheImageFile()
         {
             NewUserData();
             dynamic r = On(nameof(ServiceManager.FetchProfileImageResponseReceived), () => WaitFor<EventArgs>(h => Service.ProfileImageDownloadComplete += h.Invoke,
@@ -131,7 +131,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S10_DownloadLatestReaderTellsOfTheNewerReader()
+        public void DownloadLatestReaderTellsOfTheNewerReader()
         {
             NewUserData();
             dynamic r = ((JObject)WaitCallback<object>(cb => Service.DownloadLatestReader("epub", "2.0.0", cb)))["downloadSrvRes"];
@@ -139,14 +139,14 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S11_GetMasterKeyAnswersTheDevicesKey()
+        public void GetMasterKeyAnswersTheDevicesKey()
         {
             NewUserData();
             Assert.Equal(SignIn.Hash(Network.MACAddress + Config.Tenant), (string)On(nameof(ServiceManager.OnMasterKeyReceived), Service.GetMasterKey).key);
         }
 
         [Fact]
-        public void S12_ProductResourcesAreListedAndDeleted()
+        public void ProductResourcesAreListedAndDeleted()
         {
             NewUserData();
             dynamic r = On(nameof(ServiceManager.OnProductResourcesSubmitToTeacherInfoReceived), () => Service.GetProductResourcesSubmitToTeacherInfo("101", TOKEN, "learner1"));
@@ -158,21 +158,21 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S13_GetFilterInfoFromServerGivesTheFilters()
+        public void GetFilterInfoFromServerGivesTheFilters()
         {
             NewUserData();
             Assert.Equal(new[] { "subject", "productType" }, Ids(On(nameof(ServiceManager.OnFilterInfoFetched), () => Service.GetFilterInfoFromServer(TOKEN)).filters, "name"));
         }
 
         [Fact]
-        public void S14_FetchExternalLinkInfoFromServerGivesTheLinks()
+        public void FetchExternalLinkInfoFromServerGivesTheLinks()
         {
             NewUserData();
             Assert.Equal(new[] { "School site", "Dictionary" }, Ids(On(nameof(ServiceManager.OnExternalLinkResponseReceived), () => Service.FetchExternalLinkInfoFromServer(TOKEN)).links, "title"));
         }
 
         [Fact]
-        public void S15_ChangedWhiteListIsWrittenToItsFile()
+        public void ChangedWhiteListIsWrittenToItsFile()
         {
             NewUserData();
             Service.GetWhiteListURL(TOKEN, "1", "1");
@@ -186,7 +186,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S16_AnalyticsGiveTheBooksReadingStatus()
+        public void AnalyticsGiveTheBooksReadingStatus()
         {
             NewUserData();
             string strURL = Config.DomainURL + "services/analytics/{0}.json?token=" + TOKEN + "&productId=";
@@ -197,7 +197,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S17_ValidateLatestAppVersionFromServerAsksForTheUpgrade()
+        public void ValidateLatestAppVersionFromServerAsksForTheUpgrade()
         {
             NewUserData();
             dynamic r = Obj(cb => Service.ValidateLatestAppVersionFromServer("1.0.0", cb));
@@ -205,7 +205,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S18_ConfigurationCallsGiveTheirConfigurations()
+        public void ConfigurationCallsGiveTheirConfigurations()
         {
             NewUserData();
             Assert.Equal("https://nuclei.example/", (string)Obj(Service.GetNucleiInfoFromServer).nucleiURL);
@@ -222,7 +222,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S19_ToolCredentialsAreSavedAndGivenBack()
+        public void ToolCredentialsAreSavedAndGivenBack()
         {
             NewUserData();
             string strURL = Config.DomainURL + "services/tool/{0}.json?toolId=7&token=" + TOKEN;
@@ -235,7 +235,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S20_UpdateServerOnDownloadCompletePostsTheDownload()
+        public void UpdateServerOnDownloadCompletePostsTheDownload()
         {
             NewUserData();
             Service.UpdateServerOnDownloadComplete(Config.DomainURL + "services/product/downloadComplete.json?token=" + TOKEN, "{\"productId\":\"108\"}");
@@ -243,7 +243,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S21_FirstAndCompanyChecksAnswer()
+        public void FirstAndCompanyChecksAnswer()
         {
             NewUserData();
             dynamic r = On(nameof(ServiceManager.GetGarletixCheckResponseReceived), () => Service.GetCampionFirstCheck(Config.DomainURL + "services/sync/firstCheck.json?userName=learner1"));
@@ -253,7 +253,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void F1_UploadGivesTheServerFilePath()
+        public void UploadGivesTheServerFilePath()
         {
             string strFile = Path.Combine(NewUserData(), "note 1.txt");
             File.WriteAllText(strFile, "my notes");

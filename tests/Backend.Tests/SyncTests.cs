@@ -19,7 +19,7 @@ using static Backend.Tests.TestHost;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The library sync (S3): the stand-in licence server refuses, so the sync behind it starts from
+    /// The library sync: the stand-in licence server refuses, so the sync behind it starts from
     /// ActivateLearnerProducts with an activation response the test builds.
     /// </summary>
     public class SyncTests : IDisposable
@@ -96,7 +96,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S3_SyncStoresActivatedProductsWithThumbnailsAndMyResources()
+        public void SyncStoresActivatedProductsWithThumbnailsAndMyResources()
         {
             ComponentVisibilityManager.Instance.MyResourceVisibility = true;
             Service.GetLearnerProducts("learner1", "tok-learner1", "1.0");
@@ -128,7 +128,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S3_LicenceRefusalEndsEachSyncInErrorAndComplete()
+        public void LicenceRefusalEndsEachSyncInErrorAndComplete()
         {
             string strMessage = Errors.GetMessage(27, "COD1104: ", UserType.LEARNER);
             string[] arrMyResourcesFirst = { "services/product/getMyResources.json", "services/product/activateProducts.json" };
@@ -152,7 +152,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S3_SecondSyncUpdatesChangedProductAndReplacesItsThumbnail()
+        public void SecondSyncUpdatesChangedProductAndReplacesItsThumbnail()
         {
             int[] arrIDs = { 101, 102 };
             Service.ActivateLearnerProducts(Activation(200, arrIDs), "learner1");
@@ -183,6 +183,8 @@ namespace Backend.Tests
             }
             finally
             {
+                // The thumbnail update sends one more OnSynchronizeComplete 500 ms after it: let it come to this test.
+                Thread.Sleep(1000);
                 lock (Server.Records)
                 {
                     objRecord["contentVersion"].Parent.Remove();
@@ -192,7 +194,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void S3_ActivationErrorCodeLogsOutWithItsMessage()
+        public void ActivationErrorCodeLogsOutWithItsMessage()
         {
             Service.ActivateLearnerProducts(Activation(780, new int[0]), "learner1");
             WaitComplete();
