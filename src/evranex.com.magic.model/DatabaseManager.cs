@@ -1884,7 +1884,7 @@ namespace evranex.com.magic.model
             }
             catch (Exception e)
             {
-                HandleException.ExceptionLogging(Config.LogFile, "UpdateIsProductDownloaded() OpenNewConnection " + e.Message, e.StackTrace, Config.WriteLog);
+                HandleException.ExceptionLogging(Config.LogFile, "CreateDBConn() " + e.Message, e.StackTrace, Config.WriteLog);
             }
 
             return objDBConnection;

@@ -15,7 +15,7 @@ namespace evranex.com.magic.model
     /// </summary>
     public partial class ServiceManager
     {
-        #region ERROR CALC
+        #region SYNCHRONIZE ERRORS
 
         /// <summary>
         /// For any exception which might generate while syncing, sending server a synchronize error.
@@ -306,7 +306,7 @@ namespace evranex.com.magic.model
         
         #endregion
         
-        #region OPERATIONS PAGE
+        #region SERVER DATE
         /// <summary>
         /// Function will get server time and return it.
         /// </summary>
@@ -339,7 +339,7 @@ namespace evranex.com.magic.model
         
         #endregion
         
-        #region SERVER CALL (TENNATCONFIG)
+        #region SERVER CALL (TENANT CONFIG)
 
         /// <summary>
         /// Call server for getting Tenant configuration

@@ -497,7 +497,7 @@ namespace evranex.com.magic.model
             }
             catch (Exception ex)
             {
-                HandleException.ExceptionLogging(Config.LogFile, "GetProductResourcesInfo() " + ex.Message, ex.StackTrace, Config.WriteLog);
+                HandleException.ExceptionLogging(Config.LogFile, "GetProductResourcesSubmitToTeacherInfo() " + ex.Message, ex.StackTrace, Config.WriteLog);
             }
         }
 

@@ -26,7 +26,7 @@ namespace evranex.com.magic.model
             }
             catch (Exception ex)
             {
-                evranex.com.utils.HandleException.ExceptionLogging(Config.LogFile, "LoginVM ==> CreateUpdatedWhiteListURLFile() ::: " + ex.Message, string.Empty, Config.WriteLog);
+                evranex.com.utils.HandleException.ExceptionLogging(Config.LogFile, "ServiceManager ==> CreateUpdatedWhiteListURLFile() ::: " + ex.Message, string.Empty, Config.WriteLog);
             }
         }
     }
