@@ -182,11 +182,6 @@ namespace evranex.com.magic.model {
 
         #region Private Helper Methods.
 
-        static string EscapeSqlValue(object value) {
-            string text = value == null ? string.Empty : value.ToString();
-            return text == null ? string.Empty : text.Replace("'", "''");
-        }
-
         void OnProductThumbnailsDownload() {
             ++_iTotalDownloadedThumbnails;
             if (utils.Network.IsAvailable) {
