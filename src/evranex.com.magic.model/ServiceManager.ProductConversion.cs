@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Timers;
 using System.Windows;
-using csecure;
 using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using evranex.com.magic.vo;

@@ -10,7 +10,6 @@ using evranex.com.magic.config;
 using evranex.com.magic.enums;
 using System.Runtime.Serialization.Json;
 using System.Net.Security;
-using evranex;
 
 namespace evranex.com.magic.model {
     public partial class ServiceManager {

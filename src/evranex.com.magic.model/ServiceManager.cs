@@ -8,7 +8,6 @@ using System.Windows.Threading;
 
 using evranex.com.magic.vo;
 using evranex.com.utils;
-using evranex.com.magic.model;
 using evranex.com.magic.config;
 using evranex.com.magic.events;
 using evranex.com.magic.constants;
